@@ -221,8 +221,9 @@ public class EnemySpawner : MonoBehaviour
                 }
             }
             
-            // An attempt at the cap, or with no player, is dropped rather than retried early.
-            if (currentEnemyCount < maxEnemies)
+            // An attempt at the cap, with no player, or while disabled (the coroutine keeps
+            // running on a disabled component) is dropped rather than retried early.
+            if (enabled && currentEnemyCount < maxEnemies)
             {
                 if (player != null)
                 {

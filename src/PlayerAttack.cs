@@ -316,7 +316,7 @@ public class PlayerAttack : MonoBehaviour
         attackRange = preservedRange;
         // These fields are used by the fallback punch path, the fracture damage and the gizmo, so
         // they must follow the active weapon.
-        cooldown = preservedCooldown;
+        cooldown = currentAttackType.GetCooldown();
     }
 
     /// <summary>

@@ -141,10 +141,10 @@ public class PlayerLevelSystem : MonoBehaviour
         currentExperience -= experienceRequiredForNextLevel;
         currentLevel++;
         
-        Debug.Log($"PlayerLevelSystem: LEVEL UP! Now level {currentLevel}. Next level requires {experienceRequiredForNextLevel} XP");
-        
         // Calculate new experience requirement
         CalculateRequiredExperience();
+        
+        Debug.Log($"PlayerLevelSystem: LEVEL UP! Now level {currentLevel}. Next level requires {experienceRequiredForNextLevel} XP");
         
         // Trigger level up events
         OnLevelUp?.Invoke(currentLevel);

@@ -111,13 +111,6 @@ public class SettingsManager : MonoBehaviour
         if (difficultyIntervalSlider != null)
         {
             difficultyIntervalSlider.onValueChanged.AddListener(OnDifficultyIntervalChanged);
-            
-            // Configure slider range to the available intervals
-            difficultyIntervalSlider.minValue = 0;
-            // With 9 intervals the range is 0 to 8; wholeNumbers keeps the handle on those steps
-            // so every value maps to one entry.
-            difficultyIntervalSlider.maxValue = difficultyIntervals.Length - 1;
-            difficultyIntervalSlider.wholeNumbers = true;
         }
         
         if (godModeButton != null)
@@ -587,6 +580,12 @@ public class SettingsManager : MonoBehaviour
         
         if (difficultyIntervalSlider != null)
         {
+            // Configure slider range to the available intervals before the value is set
+            difficultyIntervalSlider.minValue = 0;
+            // With 9 intervals the range is 0 to 8; wholeNumbers keeps the handle on those steps
+            // so every value maps to one entry.
+            difficultyIntervalSlider.maxValue = difficultyIntervals.Length - 1;
+            difficultyIntervalSlider.wholeNumbers = true;
             // Find the current interval index
             int currentIndex = GetDifficultyIntervalIndex(GameSettings.difficultyIncreaseInterval);
             // Set before the slider's listener is attached in Start, so this updates only the

@@ -340,6 +340,7 @@ public class UpgradeSystem : MonoBehaviour
                 if (attack != null)
                 {
                     attack.damage += damageIncrease;
+                    attack.GetCurrentAttackType()?.SetDamage(attack.damage);
                 }
                 break;
 

@@ -1,0 +1,146 @@
+// Stand-in for the Unity engine: EventSystem and input modules, and the host's entry points that turn "press NAME" / "set NAME VALUE" into UI clicks under uGUI's raycast rules.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using TMPro;
+using UnityEngine.UI;
+
+namespace UnityEngine.EventSystems
+{
+    public class EventSystem : MonoBehaviour
+    {
+        public static EventSystem current
+        {
+            get { foreach (var es in FindObjectsByType<EventSystem>(FindObjectsSortMode.None)) if (es.isActiveAndEnabled) return es; return null; }
+        }
+
+        // Clicks the active Button or Toggle named name; null on success, else why it could not be reached.
+        public static string HostPress(string name)
+        {
+            return Reach(name, s => s is Button || s is Toggle, "Button or Toggle", s =>
+            {
+                if (s is Button b) b.Press(); else ((Toggle)s).Press();
+                return null;
+            });
+        }
+
+        // Moves the active Slider named name to value, or picks option value of the TMP_Dropdown named name.
+        public static string HostSet(string name, string value)
+        {
+            return Reach(name, s => s is Slider || s is TMP_Dropdown, "Slider or TMP_Dropdown", s =>
+            {
+                if (s is Slider slider)
+                {
+                    if (!float.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return "\"" + value + "\" is not a number";
+                    slider.value = f;
+                    return null;
+                }
+                var dropdown = (TMP_Dropdown)s;
+                if (!int.TryParse(value, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) return "\"" + value + "\" is not an option index";
+                if (i < 0 || i >= dropdown.options.Count) return name + " has no option " + i + " (it has " + dropdown.options.Count + ")";
+                dropdown.value = i;
+                return null;
+            });
+        }
+
+        static string Reach(string name, Func<Selectable, bool> kind, string kindName, Func<Selectable, string> act)
+        {
+            Selectable target = null;
+            foreach (var s in FindObjectsByType<Selectable>(FindObjectsSortMode.None))
+                if (kind(s) && s.name == name && s.gameObject.activeInHierarchy) { target = s; break; }
+            if (target == null) return "no active " + kindName + " named " + name;
+            if (!HasInputModule()) return "no EventSystem with an input module";
+            Canvas canvas = UIUtil.NearestCanvas(target.transform);
+            if (canvas == null) return name + " is on no Canvas";
+            if (!canvas.enabled) return name + "'s Canvas " + canvas.name + " is disabled";
+            if (!HasRaycaster(canvas)) return name + "'s Canvas " + canvas.name + " has no enabled GraphicRaycaster";
+            if (!target.enabled) return name + " is disabled";
+            if (!target.interactable) return name + " is not interactable";
+            Graphic g = target.HitGraphic;
+            if (g == null) return name + " has no Graphic to click";
+            if (!g.isActiveAndEnabled || !g.raycastTarget) return name + "'s graphic " + g.name + " is not a raycast target";
+            foreach (var cg in UIUtil.Groups(target.transform))
+            {
+                if (!cg.interactable) return name + " is not interactable (CanvasGroup on " + cg.name + ")";
+                if (!cg.blocksRaycasts) return name + " gets no clicks (CanvasGroup on " + cg.name + " does not block raycasts)";
+            }
+            Graphic blocker = FindBlocker(target.transform, canvas);
+            if (blocker != null) return name + " is blocked by " + blocker.name;
+            return act(target);
+        }
+
+        static bool HasInputModule()
+        {
+            foreach (var es in FindObjectsByType<EventSystem>(FindObjectsSortMode.None))
+                if (es.isActiveAndEnabled)
+                    foreach (var m in es.GetComponents<BaseInputModule>()) if (m.isActiveAndEnabled) return true;
+            return false;
+        }
+
+        static bool HasRaycaster(Canvas c)
+        {
+            foreach (var r in c.GetComponents<GraphicRaycaster>()) if (r.isActiveAndEnabled) return true;
+            return false;
+        }
+
+        // A raycast-target Graphic covering the whole screen that is drawn above the element and catches the click first.
+        static Graphic FindBlocker(Transform element, Canvas canvas)
+        {
+            foreach (var g in FindObjectsByType<Graphic>(FindObjectsSortMode.None))
+            {
+                if (!g.isActiveAndEnabled || !g.raycastTarget) continue;
+                Canvas gc = UIUtil.NearestCanvas(g.transform);
+                if (gc == null || !gc.isActiveAndEnabled) continue;
+                Transform t = g.transform;
+                bool fullScreen = gc.gameObject == g.gameObject
+                    || t is RectTransform rt && rt.anchorMin == Vector2.zero && rt.anchorMax == Vector2.one
+                       && t.parent != null && t.parent.GetComponent<Canvas>() != null;
+                if (!fullScreen) continue;
+                bool blocks = true;
+                foreach (var cg in UIUtil.Groups(t)) if (!cg.blocksRaycasts) { blocks = false; break; }
+                if (!blocks) continue;
+                if (gc == canvas)
+                {
+                    if (t.IsChildOf(element) || element.IsChildOf(t)) continue;
+                    if (DrawnLater(t, element)) return g;
+                }
+                else if (HasRaycaster(gc) && Above(gc, canvas)) return g;
+            }
+            return null;
+        }
+
+        static bool Above(Canvas a, Canvas b)
+        {
+            bool ao = RootMode(a) == RenderMode.ScreenSpaceOverlay, bo = RootMode(b) == RenderMode.ScreenSpaceOverlay;
+            if (ao != bo) return ao;
+            return a.effectiveSortingOrder > b.effectiveSortingOrder;
+        }
+
+        static RenderMode RootMode(Canvas c)
+        {
+            Canvas root = c;
+            for (var t = c.transform.parent; t != null; t = t.parent) { var p = t.GetComponent<Canvas>(); if (p != null) root = p; }
+            return root.renderMode;
+        }
+
+        // Depth-first sibling order within one hierarchy: later means drawn on top.
+        static bool DrawnLater(Transform a, Transform b)
+        {
+            List<int> pa = SiblingPath(a), pb = SiblingPath(b);
+            for (int i = 0; i < pa.Count && i < pb.Count; i++) if (pa[i] != pb[i]) return pa[i] > pb[i];
+            return pa.Count > pb.Count;
+        }
+
+        static List<int> SiblingPath(Transform t)
+        {
+            var p = new List<int>();
+            for (; t != null; t = t.parent) p.Insert(0, t.GetSiblingIndex());
+            return p;
+        }
+    }
+
+    [RequireComponent(typeof(EventSystem))]
+    public abstract class BaseInputModule : MonoBehaviour { }
+
+    public class StandaloneInputModule : BaseInputModule { }
+}
