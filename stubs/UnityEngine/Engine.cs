@@ -40,11 +40,12 @@ namespace UnityEngine
             scenes.Add(new SceneEntry { index = buildIndex, name = name, build = build });
         }
 
-        // Starts the engine afresh on a scene by index or name: every object is dropped and the
-        // engine's statics (time, input, physics) are reset; the game's own statics stay.
+        // Starts the engine afresh on a scene by index or name: every object is destroyed, as at a
+        // scene load, and the engine's statics (time, input, physics) are reset; the game's own
+        // statics stay.
         public static void Boot(string scene)
         {
-            foreach (var go in objects) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
+            foreach (var go in objects.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
             objects = new List<GameObject>();
             pendingStart = new List<Component>();
             coroutines = new List<Coroutine>();

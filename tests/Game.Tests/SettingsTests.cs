@@ -1,0 +1,112 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using UnityEngine.UI;
+using Xunit;
+
+public class SettingsTests
+{
+    static Slider SliderNamed(string name) => GameObject.Find(name).GetComponent<Slider>();
+    static string Label(string name) => GameObject.Find(name).GetComponentInChildren<Text>().text;
+
+    [Theory]
+    [InlineData("MusicVolumeSlider", "MusicVolumeLabel", "Music Volume: 76%")]
+    [InlineData("SoundEffectVolumeSlider", "SoundEffectVolumeLabel", "Sound Effect Volume: 76%")]
+    public void VolumeSlidersSetTheirVolumeAndPercentLabel(string slider, string label, string text)
+    {
+        Play.Start("Settings");
+        Play.Do("set " + slider + " 0.756");
+        float volume = slider == "MusicVolumeSlider" ? GameSettings.musicVolume : GameSettings.soundEffectVolume;
+        Assert.Equal(0.756f, volume, 4);
+        Assert.Equal(text, Label(label));
+    }
+
+    [Fact]
+    public void VolumeSlidersClampToZeroAndOne()
+    {
+        Play.Start("Settings");
+        Play.Do("set MusicVolumeSlider 1.5");
+        Play.Do("set SoundEffectVolumeSlider -0.5");
+        Assert.Equal(1f, GameSettings.musicVolume);
+        Assert.Equal("Music Volume: 100%", Label("MusicVolumeLabel"));
+        Assert.Equal(0f, GameSettings.soundEffectVolume);
+        Assert.Equal("Sound Effect Volume: 0%", Label("SoundEffectVolumeLabel"));
+    }
+
+    [Fact]
+    public void BrightnessSliderSetsTheBrightness()
+    {
+        Play.Start("Settings");
+        Play.Do("set BrightnessSlider 0.3");
+        Assert.Equal(0.3f, GameSettings.brightness, 4);
+    }
+
+    [Fact]
+    public void DifficultySliderStepsMapToTheirSecondsAndLabels()
+    {
+        Play.Start("Settings");
+        string[] labels = { "0:30", "0:45", "1:00", "1:15", "1:30", "1:45", "2:00", "2:15", "2:30" };
+        for (int step = 0; step < labels.Length; step++)
+        {
+            Play.Do("set DifficultyIntervalSlider " + step);
+            Assert.Equal(30f + 15f * step, GameSettings.difficultyIncreaseInterval);
+            Assert.Equal("Difficulty Interval: " + labels[step], Label("DifficultyIntervalLabel"));
+        }
+    }
+
+    [Fact]
+    public void DifficultySliderStartsOnTheStoredStep()
+    {
+        Play.Start("Settings");
+        var slider = SliderNamed("DifficultyIntervalSlider");
+        Assert.Equal(2f, slider.value);
+        Assert.Equal(0f, slider.minValue);
+        Assert.Equal(8f, slider.maxValue);
+        Assert.Equal("Difficulty Interval: 1:00", Label("DifficultyIntervalLabel"));
+    }
+
+    [Fact]
+    public void DifficultySliderReopensOnTheStepChosenBefore()
+    {
+        Play.Start("Settings");
+        Play.Do("set DifficultyIntervalSlider 7");
+        Play.Do("press BACK");
+        Play.Frames(2);
+        Play.Do("press SETTINGS");
+        Play.Seconds(1f);
+        Assert.Equal(7f, SliderNamed("DifficultyIntervalSlider").value);
+        Assert.Equal("Difficulty Interval: 2:15", Label("DifficultyIntervalLabel"));
+    }
+
+    [Theory]
+    [InlineData("GodModeButton", "God Mode: ON")]
+    [InlineData("LimitEffectUpgradesButton", "Limit Effects (3): OFF")]
+    [InlineData("ShowLevelUpToggleButton", "Show Level Up Toggle: ON")]
+    [InlineData("ShowUpgradeListButton", "Show Upgrade List: OFF")]
+    public void EachToggleButtonFlipsItsSettingAndLabel(string button, string label)
+    {
+        Play.Start("Settings");
+        bool before = Flag(button);
+        Play.Do("press " + button);
+        Assert.NotEqual(before, Flag(button));
+        Assert.Equal(label, Label(button));
+    }
+
+    static bool Flag(string button) => button switch
+    {
+        "GodModeButton" => GameSettings.godMode,
+        "LimitEffectUpgradesButton" => GameSettings.limitEffectUpgrades,
+        "ShowLevelUpToggleButton" => GameSettings.showLevelUpToggle,
+        _ => GameSettings.showUpgradeList,
+    };
+
+    [Theory]
+    [InlineData("press BACK")]
+    [InlineData("tap Escape")]
+    public void BackAndEscapeReturnToTheMainMenu(string command)
+    {
+        Play.Start("Settings");
+        Play.Do(command);
+        Play.Frames(2);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+    }
+}
