@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using UnityEngine;
 using Xunit;
@@ -39,4 +40,41 @@ static class Play
         try { action(); } finally { Console.SetOut(old); }
         return writer.ToString();
     }
+}
+
+// The game scene with the first attack's cooldown run out, enemies placed by hand and cards applied
+// as a picked card applies them.
+static class Arena
+{
+    public static void Begin()
+    {
+        Play.Start("GameScene");
+        Play.Seconds(2f);
+    }
+
+    // An enemy from the host's "Enemy" prefab, placed as EnemySpawner places it; speed 0 keeps it still.
+    public static Enemy Enemy(float x, float y, int health = 50, float speed = 0f)
+    {
+        var prefab = Play.Find<EnemySpawner>().enemyPrefab;
+        var enemy = UnityEngine.Object.Instantiate(prefab, new Vector2(x, y), Quaternion.identity).GetComponent<Enemy>();
+        enemy.maxHealth = health;
+        enemy.moveSpeed = speed;
+        return enemy;
+    }
+
+    public static void Pick(UpgradeSystem.UpgradeType card) { Play.Find<UpgradeSystem>().ApplyUpgrade(card); }
+
+    public static void Aim(float x, float y)
+    {
+        Vector3 screen = Camera.main.WorldToScreenPoint(new Vector3(x, y, 0f));
+        Play.Do(string.Format(CultureInfo.InvariantCulture, "mouse {0} {1}", screen.x, screen.y));
+    }
+
+    public static void AttackToward(float x, float y)
+    {
+        Aim(x, y);
+        Play.Do("click");
+    }
+
+    public static PlayerAttack Attack { get { return Play.Player.GetComponent<PlayerAttack>(); } }
 }
