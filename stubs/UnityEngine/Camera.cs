@@ -8,7 +8,6 @@ namespace UnityEngine
         public bool orthographic = true;
         public float orthographicSize = 5f;
         public float fieldOfView = 60f;
-        public Color backgroundColor = new Color(0.19215687f, 0.3019608f, 0.4745098f, 0f);
 
         public static Camera main
         {
@@ -21,8 +20,6 @@ namespace UnityEngine
         }
 
         public float aspect => Screen.width / (float)Screen.height;
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         // Half the view height at the given depth in front of the camera.
         float HalfHeight(float depth) => orthographic ? orthographicSize : depth * MathF.Tan(fieldOfView * 0.5f * MathF.PI / 180f);

@@ -221,7 +221,7 @@ namespace UnityEngine
             for (Type type = comp.GetType(); type != typeof(Component); type = type.BaseType)
                 foreach (var f in type.GetFields(AnyInstance | BindingFlags.DeclaredOnly))
                 {
-                    if (f.IsNotSerialized || f.IsInitOnly || f.GetValue(comp) != null) continue;
+                    if (f.IsDefined(typeof(NonSerializedAttribute), false) || f.IsInitOnly || f.GetValue(comp) != null) continue;
                     if (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null) continue;
                     Type ft = f.FieldType;
                     if (ft.IsArray) f.SetValue(comp, Array.CreateInstance(ft.GetElementType(), 0));
@@ -378,10 +378,6 @@ namespace UnityEngine
         internal static void CancelInvoke(MonoBehaviour owner, string method)
         {
             invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        }
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return invokes.Any(i => i.owner == (object)owner && i.method == method);
         }
 
         static void RunInvokes()

@@ -9,11 +9,6 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem : MonoBehaviour
     {
-        public static EventSystem current
-        {
-            get { foreach (var es in FindObjectsByType<EventSystem>(FindObjectsSortMode.None)) if (es.isActiveAndEnabled) return es; return null; }
-        }
-
         // Clicks the active Button or Toggle named name; null on success, else why it could not be reached.
         public static string HostPress(string name)
         {

@@ -5,29 +5,22 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic = 0, Kinematic = 1, Static = 2 }
+    public enum RigidbodyType2D { Dynamic = 0, Static = 2 }
 
     [Flags]
-    public enum RigidbodyConstraints2D { None = 0, FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4, FreezePosition = 3, FreezeAll = 7 }
+    public enum RigidbodyConstraints2D { FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
 
     public sealed class Rigidbody2D : Component
     {
         Vector2 m_Velocity;
         public float angularVelocity;
         public float gravityScale = 1f;
-        public float mass = 1f;
         public RigidbodyConstraints2D constraints;
         public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         [NonSerialized] bool hasMove;
         [NonSerialized] Vector2 movePos;
 
         public Vector2 linearVelocity { get => m_Velocity; set => m_Velocity = value; }
-        public Vector2 velocity { get => m_Velocity; set => m_Velocity = value; }
-        public Vector2 position
-        {
-            get => transform.position;
-            set { var p = transform.position; transform.position = new Vector3(value.x, value.y, p.z); }
-        }
         public void MovePosition(Vector2 position) { movePos = position; hasMove = true; }
 
         internal bool IsDynamic => bodyType == RigidbodyType2D.Dynamic;
@@ -131,22 +124,16 @@ namespace UnityEngine
     public struct LayerMask
     {
         static readonly string[] builtin = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        int m_Mask;
-        public int value { get => m_Mask; set => m_Mask = value; }
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
-        public static implicit operator LayerMask(int intVal) => new LayerMask { m_Mask = intVal };
         public static int NameToLayer(string layerName)
         {
             for (int i = 0; i < builtin.Length; i++) if (builtin[i].Length > 0 && builtin[i] == layerName) return i;
             return -1;
         }
-        public static string LayerToName(int layer) => layer >= 0 && layer < builtin.Length ? builtin[layer] : "";
     }
 
     public static class Physics2D
     {
         public const int DefaultRaycastLayers = ~(1 << 2);
-        public const int AllLayers = -1;
         const float Touch = 0.01f;
 
         public static Vector2 gravity = new Vector2(0f, -9.81f);
@@ -173,14 +160,12 @@ namespace UnityEngine
             if (collider1 == null || collider2 == null) { Debug.LogError("Cannot ignore collisions with a null collider."); return; }
             if (ignore) ignoredPairs.Add((collider1, collider2)); else ignoredPairs.Remove((collider1, collider2));
         }
-        public static bool GetIgnoreCollision(Collider2D collider1, Collider2D collider2) => ignoredPairs.Contains((collider1, collider2));
 
         public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
         {
             if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) { Debug.LogError("Layer numbers must be between 0 and 31."); return; }
             ignoredLayers[layer1, layer2] = ignoredLayers[layer2, layer1] = ignore;
         }
-        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => ignoredLayers[layer1 & 31, layer2 & 31];
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
         {
@@ -189,12 +174,6 @@ namespace UnityEngine
             foreach (var c in LiveColliders())
                 if ((layerMask & (1 << c.gameObject.layer)) != 0 && Separation(probe, c.GetShape(), out _) <= 0f) hits.Add(c);
             return hits.ToArray();
-        }
-
-        public static Collider2D OverlapCircle(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
-        {
-            var all = OverlapCircleAll(point, radius, layerMask);
-            return all.Length > 0 ? all[0] : null;
         }
 
         static List<Collider2D> LiveColliders()

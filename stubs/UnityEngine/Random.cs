@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine: Random, the global pseudo-random generator.
-using System;
-
 namespace UnityEngine
 {
     public static class Random
@@ -19,16 +17,5 @@ namespace UnityEngine
         // Both ends inclusive.
         public static float Range(float minInclusive, float maxInclusive)
             => minInclusive + (maxInclusive - minInclusive) * value;
-
-        // Uniform point inside the unit disc.
-        public static Vector2 insideUnitCircle
-        {
-            get
-            {
-                float angle = (float)(s_rng.NextDouble() * 2.0 * Math.PI);
-                float radius = MathF.Sqrt(value);
-                return new Vector2(MathF.Cos(angle) * radius, MathF.Sin(angle) * radius);
-            }
-        }
     }
 }

@@ -4,15 +4,10 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-    public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
-
     public class Texture : Object
     {
         public int width { get; protected set; }
         public int height { get; protected set; }
-        public FilterMode filterMode = FilterMode.Bilinear;
-        public TextureWrapMode wrapMode = TextureWrapMode.Repeat;
     }
 
     public sealed class Texture2D : Texture
@@ -27,16 +22,6 @@ namespace UnityEngine
             pixels = new Color[width * height];
         }
 
-        int Index(int x, int y)
-        {
-            if (wrapMode == TextureWrapMode.Repeat) { x = ((x % width) + width) % width; y = ((y % height) + height) % height; }
-            else { x = Math.Clamp(x, 0, width - 1); y = Math.Clamp(y, 0, height - 1); }
-            return y * width + x;
-        }
-
-        public void SetPixel(int x, int y, Color color) { if (pixels.Length > 0) pixels[Index(x, y)] = color; }
-        public Color GetPixel(int x, int y) => pixels.Length > 0 ? pixels[Index(x, y)] : Color.clear;
-        public Color[] GetPixels() => (Color[])pixels.Clone();
         public void SetPixels(Color[] colors)
         {
             if (colors == null || colors.Length < pixels.Length) { Debug.LogError("SetPixels: array size does not match the texture size."); return; }
@@ -86,16 +71,13 @@ namespace UnityEngine
     public class Material : Object
     {
         public Shader shader;
-        public Color color = Color.white;
         public Material(Shader shader) { name = ""; this.shader = shader; }
-        public Material(Material source) { name = source.name; shader = source.shader; color = source.color; }
     }
 
     public class Renderer : Component
     {
         public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
         Material m_Material;
 
         public Material material
@@ -103,7 +85,6 @@ namespace UnityEngine
             get { if (m_Material == null) m_Material = new Material(Shader.Find("Sprites/Default")); return m_Material; }
             set => m_Material = value;
         }
-        public Material sharedMaterial { get => m_Material; set => m_Material = value; }
         public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
@@ -148,7 +129,6 @@ namespace UnityEngine
             if (index < 0 || index >= positions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
             positions[index] = position;
         }
-        public Vector3 GetPosition(int index) => index >= 0 && index < positions.Length ? positions[index] : Vector3.zero;
 
         public override Bounds bounds
         {
@@ -171,24 +151,6 @@ namespace UnityEngine
         public GradientColorKey[] colorKeys { get => (GradientColorKey[])m_Colors.Clone(); set => m_Colors = (GradientColorKey[])value.Clone(); }
         public GradientAlphaKey[] alphaKeys { get => (GradientAlphaKey[])m_Alphas.Clone(); set => m_Alphas = (GradientAlphaKey[])value.Clone(); }
         public void SetKeys(GradientColorKey[] colorKeys, GradientAlphaKey[] alphaKeys) { this.colorKeys = colorKeys; this.alphaKeys = alphaKeys; }
-
-        public Color Evaluate(float time)
-        {
-            Color c = Color.white; float a = 1f;
-            if (m_Colors.Length > 0)
-                c = Blend(m_Colors.Length, i => m_Colors[i].time, time, (i, j, t) => Color.LerpUnclamped(m_Colors[i].color, m_Colors[j].color, t));
-            if (m_Alphas.Length > 0)
-                a = Blend(m_Alphas.Length, i => m_Alphas[i].time, time, (i, j, t) => m_Alphas[i].alpha + (m_Alphas[j].alpha - m_Alphas[i].alpha) * t);
-            return new Color(c.r, c.g, c.b, a);
-        }
-
-        static T Blend<T>(int count, Func<int, float> key, float time, Func<int, int, float, T> lerp)
-        {
-            if (time <= key(0)) return lerp(0, 0, 0f);
-            for (int i = 0; i + 1 < count; i++)
-                if (time <= key(i + 1)) { float span = key(i + 1) - key(i); return lerp(i, i + 1, span > 0f ? (time - key(i)) / span : 1f); }
-            return lerp(count - 1, count - 1, 0f);
-        }
     }
 
     public struct GradientColorKey
@@ -223,32 +185,12 @@ namespace UnityEngine
             m_Keys = keys == null ? new Keyframe[0] : (Keyframe[])keys.Clone();
             Array.Sort(m_Keys, (x, y) => x.time.CompareTo(y.time));
         }
-        public Keyframe[] keys { get => (Keyframe[])m_Keys.Clone(); set => m_Keys = (Keyframe[])value.Clone(); }
-        public int length => m_Keys.Length;
-
-        // Cubic Hermite between neighbouring keys; before the first and after the last key it holds the end value.
-        public float Evaluate(float time)
-        {
-            if (m_Keys.Length == 0) return 0f;
-            if (time <= m_Keys[0].time) return m_Keys[0].value;
-            for (int i = 0; i + 1 < m_Keys.Length; i++)
-            {
-                Keyframe k0 = m_Keys[i], k1 = m_Keys[i + 1];
-                if (time > k1.time) continue;
-                float dt = k1.time - k0.time;
-                if (dt <= 0f) return k1.value;
-                float s = (time - k0.time) / dt, s2 = s * s, s3 = s2 * s;
-                return (2f * s3 - 3f * s2 + 1f) * k0.value + (s3 - 2f * s2 + s) * dt * k0.outTangent
-                     + (-2f * s3 + 3f * s2) * k1.value + (s3 - s2) * dt * k1.inTangent;
-            }
-            return m_Keys[m_Keys.Length - 1].value;
-        }
     }
 
-    public enum ParticleSystemSimulationSpace { Local = 0, World = 1, Custom = 2 }
-    public enum ParticleSystemShapeType { Sphere = 0, Hemisphere = 2, Cone = 4, Box = 5, Mesh = 6, ConeVolume = 8, Circle = 10, SingleSidedEdge = 12, Donut = 17, Rectangle = 18 }
-    public enum ParticleSystemCurveMode { Constant = 0, Curve = 1, TwoCurves = 2, TwoConstants = 3 }
-    public enum ParticleSystemGradientMode { Color = 0, Gradient = 1, TwoColors = 2, TwoGradients = 3, RandomColor = 4 }
+    public enum ParticleSystemSimulationSpace { Local = 0, World = 1 }
+    public enum ParticleSystemShapeType { Cone = 4, Circle = 10 }
+    public enum ParticleSystemCurveMode { Constant = 0, Curve = 1 }
+    public enum ParticleSystemGradientMode { Color = 0, Gradient = 1 }
 
     public sealed class ParticleSystem : Component
     {
@@ -256,17 +198,11 @@ namespace UnityEngine
         {
             public ParticleSystemCurveMode mode;
             public float constantMin, constantMax, curveMultiplier;
-            public AnimationCurve curveMin, curveMax;
+            public AnimationCurve curveMax;
 
             public MinMaxCurve(float constant) : this() { mode = ParticleSystemCurveMode.Constant; constantMin = constantMax = constant; curveMultiplier = 1f; }
             public MinMaxCurve(float multiplier, AnimationCurve curve) : this() { mode = ParticleSystemCurveMode.Curve; curveMultiplier = multiplier; curveMax = curve; }
-            public MinMaxCurve(float min, float max) : this() { mode = ParticleSystemCurveMode.TwoConstants; constantMin = min; constantMax = max; curveMultiplier = 1f; }
 
-            public float constant { get => constantMax; set => constantMax = value; }
-            public AnimationCurve curve { get => curveMax; set => curveMax = value; }
-            public float Evaluate(float time) => mode == ParticleSystemCurveMode.Constant ? constantMax
-                : mode == ParticleSystemCurveMode.TwoConstants ? constantMax
-                : (curveMax?.Evaluate(time) ?? 0f) * curveMultiplier;
             public static implicit operator MinMaxCurve(float constant) => new MinMaxCurve(constant);
         }
 
@@ -274,14 +210,11 @@ namespace UnityEngine
         {
             public ParticleSystemGradientMode mode;
             public Color colorMin, colorMax;
-            public Gradient gradientMin, gradientMax;
+            public Gradient gradientMax;
 
             public MinMaxGradient(Color color) : this() { mode = ParticleSystemGradientMode.Color; colorMin = colorMax = color; }
             public MinMaxGradient(Gradient gradient) : this() { mode = ParticleSystemGradientMode.Gradient; gradientMax = gradient; }
-            public MinMaxGradient(Color min, Color max) : this() { mode = ParticleSystemGradientMode.TwoColors; colorMin = min; colorMax = max; }
 
-            public Color color { get => colorMax; set => colorMax = value; }
-            public Gradient gradient { get => gradientMax; set => gradientMax = value; }
             public static implicit operator MinMaxGradient(Color color) => new MinMaxGradient(color);
             public static implicit operator MinMaxGradient(Gradient gradient) => new MinMaxGradient(gradient);
         }
@@ -298,12 +231,10 @@ namespace UnityEngine
         MinMaxGradient m_StartColor = Color.white;
         int m_MaxParticles = 1000;
         ParticleSystemSimulationSpace m_SimulationSpace;
-        bool m_Loop = true, m_PlayOnAwake = true;
+        bool m_Loop = true;
         float m_Duration = 5f;
-        bool m_EmissionEnabled = true;
         MinMaxCurve m_RateOverTime = 10f;
         Burst[] m_Bursts = new Burst[0];
-        bool m_ShapeEnabled = true;
         ParticleSystemShapeType m_ShapeType = ParticleSystemShapeType.Cone;
         float m_ShapeRadius = 1f;
         bool m_VelEnabled;
@@ -327,7 +258,6 @@ namespace UnityEngine
         // last particles' lifetime have passed.
         public bool isPlaying => playing && (m_Loop || Time.time - playStart < m_Duration + m_StartLifetime.constantMax);
         public void Play() { if (!isPlaying) { playing = true; playStart = Time.time; } }
-        public void Stop() { playing = false; }
 
         public struct MainModule
         {
@@ -340,26 +270,20 @@ namespace UnityEngine
             public int maxParticles { get => ps.m_MaxParticles; set => ps.m_MaxParticles = value; }
             public ParticleSystemSimulationSpace simulationSpace { get => ps.m_SimulationSpace; set => ps.m_SimulationSpace = value; }
             public bool loop { get => ps.m_Loop; set => ps.m_Loop = value; }
-            public bool playOnAwake { get => ps.m_PlayOnAwake; set => ps.m_PlayOnAwake = value; }
-            public float duration { get => ps.m_Duration; set => ps.m_Duration = value; }
         }
 
         public struct EmissionModule
         {
             readonly ParticleSystem ps;
             internal EmissionModule(ParticleSystem ps) { this.ps = ps; }
-            public bool enabled { get => ps.m_EmissionEnabled; set => ps.m_EmissionEnabled = value; }
             public MinMaxCurve rateOverTime { get => ps.m_RateOverTime; set => ps.m_RateOverTime = value; }
-            public int burstCount => ps.m_Bursts.Length;
             public void SetBursts(Burst[] bursts) { ps.m_Bursts = bursts == null ? new Burst[0] : (Burst[])bursts.Clone(); }
-            public Burst GetBurst(int index) => ps.m_Bursts[index];
         }
 
         public struct ShapeModule
         {
             readonly ParticleSystem ps;
             internal ShapeModule(ParticleSystem ps) { this.ps = ps; }
-            public bool enabled { get => ps.m_ShapeEnabled; set => ps.m_ShapeEnabled = value; }
             public ParticleSystemShapeType shapeType { get => ps.m_ShapeType; set => ps.m_ShapeType = value; }
             public float radius { get => ps.m_ShapeRadius; set => ps.m_ShapeRadius = value; }
         }
@@ -395,6 +319,5 @@ namespace UnityEngine
         public static Color color = Color.white;
         public static void DrawLine(Vector3 from, Vector3 to) { }
         public static void DrawWireSphere(Vector3 center, float radius) { }
-        public static void DrawWireCube(Vector3 center, Vector3 size) { }
     }
 }

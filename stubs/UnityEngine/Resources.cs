@@ -39,10 +39,7 @@ namespace UnityEngine
         public static T[] FindObjectsOfTypeAll<T>() where T : Object { return loaded.Values.OfType<T>().ToArray(); }
     }
 
-    public class Font : Object
-    {
-        public int fontSize { get; set; }
-    }
+    public class Font : Object { }
 
     public sealed class AudioClip : Object
     {
@@ -75,8 +72,8 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public float volume = 1f, pitch = 1f, spatialBlend;
-        public bool loop, mute, playOnAwake = true;
+        public float volume = 1f, spatialBlend;
+        public bool loop, playOnAwake = true;
         [NonSerialized] bool playing, paused;
         [NonSerialized] float startedAt, pausedAt;
         [NonSerialized] internal readonly List<(AudioClip clip, float volume)> oneShots = new List<(AudioClip, float)>();
@@ -90,33 +87,22 @@ namespace UnityEngine
             }
         }
         public void Play() { playing = true; paused = false; startedAt = Time.unscaledTime; }
-        public void Stop() { playing = false; paused = false; }
         public void Pause() { if (playing && !paused) { paused = true; pausedAt = Time.unscaledTime; } }
         public void UnPause() { if (paused) { paused = false; startedAt += Time.unscaledTime - pausedAt; } }
-        public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
         public void PlayOneShot(AudioClip clip, float volumeScale) { if (clip != null) oneShots.Add((clip, volumeScale)); }
     }
-
-    public class RuntimeAnimatorController : Object { }
 
     public struct AnimatorStateInfo
     {
         public float length { get; internal set; }
-        public float normalizedTime { get; internal set; }
     }
 
     public class Animator : Behaviour
     {
-        public RuntimeAnimatorController runtimeAnimatorController;
-        public float speed = 1f;
         [NonSerialized] internal readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
 
         public void SetBool(string name, bool value) { parameters[name] = value; }
         public void SetFloat(string name, float value) { parameters[name] = value; }
-        public void SetInteger(string name, int value) { parameters[name] = value; }
-        public void SetTrigger(string name) { parameters[name] = true; }
-        public bool GetBool(string name) { return parameters.TryGetValue(name, out var v) && v is bool b && b; }
-        public float GetFloat(string name) { return parameters.TryGetValue(name, out var v) && v is float f ? f : 0f; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo(); }
     }
 

@@ -37,21 +37,16 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log(object message) { Console.WriteLine(message); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogWarning(object message) { Console.WriteLine("Warning: " + message); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogError(object message) { Console.WriteLine("Error: " + message); }
-        public static void LogError(object message, Object context) { LogError(message); }
-        public static void LogException(Exception exception) { LogError(exception); }
     }
 
     public enum KeyCode
     {
-        None, Backspace, Tab, Return, Escape, Space, Delete,
-        Alpha0, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
-        A, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z,
-        UpArrow, DownArrow, RightArrow, LeftArrow, LeftShift, RightShift, LeftControl, RightControl,
-        Mouse0, Mouse1, Mouse2
+        Escape,
+        A, D, S, W,
+        UpArrow, DownArrow, RightArrow, LeftArrow,
+        Mouse0
     }
 
     // Input state for each frame comes from the host (SetKey, SetMouseButton, SetMousePosition);
@@ -80,10 +75,7 @@ namespace UnityEngine
 
         public static bool GetKey(KeyCode key) { return now.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return now.Contains(key) && !before.Contains(key); }
-        public static bool GetKeyUp(KeyCode key) { return !now.Contains(key) && before.Contains(key); }
-        public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
         public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-        public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
         public static float GetAxisRaw(string axisName)
         {
@@ -91,7 +83,6 @@ namespace UnityEngine
             if (axisName == "Vertical") return Axis(KeyCode.W, KeyCode.UpArrow, KeyCode.S, KeyCode.DownArrow);
             throw new ArgumentException("Input Axis " + axisName + " is not setup.");
         }
-        public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
         static float Axis(KeyCode plus, KeyCode plus2, KeyCode minus, KeyCode minus2)
         {
             return (GetKey(plus) || GetKey(plus2) ? 1f : 0f) - (GetKey(minus) || GetKey(minus2) ? 1f : 0f);

@@ -1,7 +1,6 @@
 // Stand-in for the Unity engine: TextMesh Pro's UI text and dropdown (values only, nothing drawn).
 using System;
 using System.Collections.Generic;
-using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
 
@@ -21,16 +20,12 @@ namespace TMPro
         public class OptionData
         {
             public string text;
-            public Sprite image;
             public OptionData() { }
-            public OptionData(string text) { this.text = text; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 
         public List<OptionData> options = new List<OptionData>();
         public DropdownEvent onValueChanged = new DropdownEvent();
-        public Graphic placeholder;
         int m_Value;
 
         // -1 means nothing is picked; other values are kept within the options.

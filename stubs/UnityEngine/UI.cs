@@ -4,9 +4,9 @@ using UnityEngine.Events;
 
 namespace UnityEngine
 {
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+    public enum RenderMode { ScreenSpaceOverlay }
+    public enum FontStyle { Normal, Bold }
+    public enum TextAnchor { UpperLeft, MiddleLeft, MiddleCenter }
     public enum HorizontalWrapMode { Wrap, Overflow }
     public enum VerticalWrapMode { Truncate, Overflow }
 
@@ -59,19 +59,14 @@ namespace UnityEngine.UI
     {
         public Color color = Color.white;
         public bool raycastTarget = true;
-        public Canvas canvas => UIUtil.NearestCanvas(transform);
         public RectTransform rectTransform => transform as RectTransform;
     }
 
     public class Image : Graphic
     {
-        public enum Type { Simple, Sliced, Tiled, Filled }
-        public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
+        public enum Type { Simple, Filled }
         public Sprite sprite;
         public Type type = Type.Simple;
-        public FillMethod fillMethod = FillMethod.Radial360;
-        public int fillOrigin;
-        public bool fillClockwise = true;
         public bool preserveAspect;
         float m_FillAmount = 1f;
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
@@ -104,28 +99,13 @@ namespace UnityEngine.UI
     public class GraphicRaycaster : MonoBehaviour { }
 
     [RequireComponent(typeof(Canvas))]
-    public class CanvasScaler : MonoBehaviour
-    {
-        public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-        public ScaleMode uiScaleMode = ScaleMode.ConstantPixelSize;
-        public Vector2 referenceResolution = new Vector2(800f, 600f);
-        public float matchWidthOrHeight;
-    }
+    public class CanvasScaler : MonoBehaviour { }
 
     [RequireComponent(typeof(RectTransform))]
-    public class VerticalLayoutGroup : MonoBehaviour
-    {
-        public float spacing;
-        public TextAnchor childAlignment = TextAnchor.UpperLeft;
-    }
+    public class VerticalLayoutGroup : MonoBehaviour { }
 
     [RequireComponent(typeof(RectTransform))]
-    public class ContentSizeFitter : MonoBehaviour
-    {
-        public enum FitMode { Unconstrained, MinSize, PreferredSize }
-        public FitMode horizontalFit = FitMode.Unconstrained;
-        public FitMode verticalFit = FitMode.Unconstrained;
-    }
+    public class ContentSizeFitter : MonoBehaviour { }
 
     [Serializable]
     public struct ColorBlock
@@ -147,10 +127,8 @@ namespace UnityEngine.UI
     [RequireComponent(typeof(RectTransform))]
     public class Selectable : MonoBehaviour
     {
-        public enum Transition { None, ColorTint, SpriteSwap, Animation }
         public bool interactable = true;
         public Graphic targetGraphic;
-        public Transition transition = Transition.ColorTint;
         public ColorBlock colors = ColorBlock.defaultColorBlock;
         // Interactable itself and through every CanvasGroup that acts on it.
         public bool IsInteractable()
