@@ -15,7 +15,7 @@ namespace UnityEngine
         public const float FrameTime = 1f / 60f;
 
         class SceneEntry { public int index; public string name; public Action build; }
-        class Invocation { public MonoBehaviour owner; public string method; public float at, repeat; }
+        class Invocation { public MonoBehaviour owner; public string method; public float at; }
 
         static readonly List<SceneEntry> scenes = new List<SceneEntry>();
         static List<GameObject> objects = new List<GameObject>();
@@ -301,7 +301,7 @@ namespace UnityEngine
         {
             if (c.destroyed) return;
             Disable(c, false);
-            if (c is MonoBehaviour mb) { StopCoroutines(mb, null); CancelInvoke(mb, null); }
+            if (c is MonoBehaviour mb) { StopCoroutines(mb, null); CancelInvoke(mb); }
             if (c.awoken) Call(c, "OnDestroy", null);
             c.destroyed = true;
         }
@@ -343,7 +343,6 @@ namespace UnityEngine
                 co.waitingOn = y;
                 if (y is IEnumerator nested) { co.stack.Push(nested); co.waitingOn = null; continue; }
                 if (y is WaitForSeconds w) co.resumeAt = Time.time + w.seconds;
-                else if (y is WaitForSecondsRealtime r) co.resumeAt = Time.realtimeSinceStartup + r.seconds;
                 return;
             }
         }
@@ -354,10 +353,7 @@ namespace UnityEngine
             if (y is WaitForEndOfFrame) return endOfFrame;
             if (endOfFrame || co.stepFrame >= Time.frameCount) return false;
             if (y is WaitForSeconds) return Time.time >= co.resumeAt;
-            if (y is WaitForSecondsRealtime) return Time.realtimeSinceStartup >= co.resumeAt;
             if (y is Coroutine other) return other.done;
-            if (y is WaitUntil u) return u.predicate();
-            if (y is WaitWhile wh) return !wh.predicate();
             return true;
         }
 
@@ -371,13 +367,13 @@ namespace UnityEngine
             coroutines.RemoveAll(c => c.done);
         }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
+        internal static void Invoke(MonoBehaviour owner, string method, float time)
         {
-            invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time, repeat = repeat });
+            invokes.Add(new Invocation { owner = owner, method = method, at = Time.time + time });
         }
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
+        internal static void CancelInvoke(MonoBehaviour owner)
         {
-            invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
+            invokes.RemoveAll(i => i.owner == (object)owner);
         }
 
         static void RunInvokes()
@@ -386,7 +382,7 @@ namespace UnityEngine
             {
                 if (inv.owner.destroyed) { invokes.Remove(inv); continue; }
                 if (Time.time < inv.at) continue;
-                if (inv.repeat > 0f) inv.at += inv.repeat; else invokes.Remove(inv);
+                invokes.Remove(inv);
                 Call(inv.owner, inv.method, null);
             }
         }

@@ -11,7 +11,6 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
-        public static float realtimeSinceStartup { get { return unscaledTime; } }
         public static int frameCount { get; private set; }
         public static float deltaTime { get { return inFixedStep ? fixedDelta : scaledDelta; } }
         public static float fixedDeltaTime { get { return fixedDelta; } set { fixedDelta = value; } }
