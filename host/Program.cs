@@ -17,7 +17,7 @@ public static class Program
         Scenes.Register();
         Engine.Boot(args.Length > 0 ? args[0] : "0");
         Engine.Step();
-        Console.WriteLine("Commands: wait N, hold KEY, release KEY, tap KEY, mouse X Y, click, press NAME, set NAME VALUE, screen, quit");
+        Console.WriteLine("Commands: wait N, hold KEY, release KEY, tap KEY, mouse X Y, click, press NAME [N], set NAME VALUE, screen, quit");
         string line;
         while ((line = Console.ReadLine()) != null)
         {
@@ -60,6 +60,8 @@ public static class Program
                 Input.SetMouseButton(0, false);
                 return null;
             case "press":
+                int last = arg.LastIndexOf(' ');
+                if (last > 0 && int.TryParse(arg.Substring(last + 1), out int nth)) return EventSystem.HostPress(arg.Substring(0, last).Trim(), nth);
                 return EventSystem.HostPress(arg);
             case "set":
                 int space = arg.LastIndexOf(' ');

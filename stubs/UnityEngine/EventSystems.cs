@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.Linq;
 using TMPro;
 using UnityEngine.UI;
 
@@ -9,14 +10,14 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem : MonoBehaviour
     {
-        // Clicks the active Button or Toggle named name; null on success, else why it could not be reached.
-        public static string HostPress(string name)
+        // Clicks the nth (from 1) active Button or Toggle named name; null on success, else why it could not be reached.
+        public static string HostPress(string name, int nth = 1)
         {
             return Reach(name, s => s is Button || s is Toggle, "Button or Toggle", s =>
             {
                 if (s is Button b) b.Press(); else ((Toggle)s).Press();
                 return null;
-            });
+            }, nth);
         }
 
         // Moves the active Slider named name to value, or picks option value of the TMP_Dropdown named name.
@@ -38,12 +39,17 @@ namespace UnityEngine.EventSystems
             });
         }
 
-        static string Reach(string name, Func<Selectable, bool> kind, string kindName, Func<Selectable, string> act)
+        // Candidates are counted in the order the host's screen lists them: by canvas sortingOrder, then in hierarchy order.
+        static string Reach(string name, Func<Selectable, bool> kind, string kindName, Func<Selectable, string> act, int nth = 1)
         {
-            Selectable target = null;
-            foreach (var s in FindObjectsByType<Selectable>(FindObjectsSortMode.None))
-                if (kind(s) && s.name == name && s.gameObject.activeInHierarchy) { target = s; break; }
-            if (target == null) return "no active " + kindName + " named " + name;
+            var found = new List<Selectable>();
+            foreach (var root in FindObjectsByType<Canvas>(FindObjectsSortMode.None).OrderBy(c => c.sortingOrder))
+                if (root.GetComponentsInParent<Canvas>().Length == 1)
+                    foreach (var s in root.GetComponentsInChildren<Selectable>())
+                        if (kind(s) && s.name == name && s.gameObject.activeInHierarchy) found.Add(s);
+            if (found.Count == 0) return "no active " + kindName + " named " + name;
+            if (nth < 1 || nth > found.Count) return "there are " + found.Count + " active " + kindName + " named " + name + ", not " + nth;
+            Selectable target = found[nth - 1];
             if (!HasInputModule()) return "no EventSystem with an input module";
             Canvas canvas = UIUtil.NearestCanvas(target.transform);
             if (canvas == null) return name + " is on no Canvas";

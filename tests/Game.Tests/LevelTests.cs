@@ -24,7 +24,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void ALevelUpPausesOnThreeCardsAndAPickAppliesAndListsIt()
+    public void ALevelUpPausesOnThreeCardsAndTheThirdPickAppliesAndListsIt()
     {
         Random.InitState(5);
         Play.Start("GameScene");
@@ -34,14 +34,15 @@ public class LevelTests
         var cards = GameObject.Find("ButtonContainer").GetComponentsInChildren<Button>();
         Assert.Equal(3, cards.Length);
         Assert.StartsWith("Health Boost", cards[0].GetComponentInChildren<Text>().text);
-        Play.Do("press UpgradeButton");
+        Assert.StartsWith("Enemy Spawn Increase", cards[2].GetComponentInChildren<Text>().text);
+        Assert.StartsWith("there are 3 active Button or Toggle named UpgradeButton", Program.Run("press UpgradeButton 4"));
+        Play.Do("press UpgradeButton 3");
         Play.Seconds(0.5f);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(GameObject.Find("HUD").transform.Find("UpgradePanel").gameObject.activeSelf);
-        Assert.Equal(120, Play.Player.GetComponent<PlayerHealth>().maxHealth);
-        var row = GameObject.Find("UpgradeText_IncreaseHealth");
-        Assert.NotNull(row);
-        Assert.Equal("Health Boost", row.GetComponent<Text>().text);
+        Assert.Equal(100, Play.Player.GetComponent<PlayerHealth>().maxHealth);
+        Assert.Null(GameObject.Find("UpgradeText_IncreaseHealth"));
+        Assert.Equal("Enemy Spawn Increase", GameObject.Find("UpgradeText_IncreaseEnemySpawn").GetComponent<Text>().text);
     }
 
     [Fact]
