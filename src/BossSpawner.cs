@@ -102,8 +102,8 @@ public class BossSpawner : MonoBehaviour
         // Determine spawn position
         Vector3 spawnPos = spawnPosition;
         // A zero vector means "not set"; an intentional spawn at the origin is therefore
-        // impossible and falls back to 10 units right of the player, or the origin if no player is
-        // found.
+        // impossible and falls back to 10 units from the player toward the map's centre (the
+        // origin; right of a player standing on it), or the origin if no player is found.
         if (spawnPos == Vector3.zero)
         {
             GameObject player = GameObject.FindGameObjectWithTag("Player");
@@ -113,7 +113,8 @@ public class BossSpawner : MonoBehaviour
             }
             if (player != null)
             {
-                spawnPos = player.transform.position + Vector3.right * 10f;
+                Vector3 towardCentre = (Vector3.zero - player.transform.position).normalized;
+                spawnPos = player.transform.position + (towardCentre == Vector3.zero ? Vector3.right : towardCentre) * 10f;
             }
         }
 

@@ -4,7 +4,7 @@ using UnityEngine;
 
 /// <summary>
 /// Moves the player from the attack position along the direction over dashDuration and damages
-/// every enemy within 0.5 units of the sampled path, each at most once per dash.
+/// every enemy the player touches on the sampled path, each at most once per dash.
 /// </summary>
 public class DashAttack : IAttackType
 {
@@ -170,17 +170,26 @@ public class DashAttack : IAttackType
     {
         // Check for enemies in path
         Enemy[] allEnemies = Object.FindObjectsByType<Enemy>(FindObjectsSortMode.None);
-        float checkRadius = 0.5f; // Radius to check around dash path
+        Collider2D playerCollider = attackComponent.GetComponent<Collider2D>();
         
         foreach (Enemy enemy in allEnemies)
         {
             if (enemy == null || enemy.IsDead() || hitEnemies.Contains(enemy)) continue;
             
+            // Contact distance: the half-widths of the player's and the enemy's colliders, as scaled.
+            Collider2D enemyCollider = enemy.GetComponent<Collider2D>();
+            float checkRadius = (playerCollider != null ? playerCollider.bounds.extents.x : 0f) + (enemyCollider != null ? enemyCollider.bounds.extents.x : 0f);
             float distance = Vector3.Distance(position, enemy.transform.position);
             if (distance <= checkRadius)
             {
                 enemy.TakeDamage(damage);
                 hitEnemies.Add(enemy);
+                
+                // Apply lingering damage
+                if (specialEffects.Contains(UpgradeSystem.UpgradeType.LingeringDamage))
+                {
+                    attackComponent.StartCoroutine(PunchAttack.ApplyLingeringDamage(enemy, damage / 2, 3f, 0.5f));
+                }
                 
                 // Apply rainbow effect
                 if (specialEffects.Contains(UpgradeSystem.UpgradeType.Rainbow))

@@ -384,22 +384,7 @@ public class EnemySpawner : MonoBehaviour
             // Sets the scale outright rather than multiplying, so any non-unit scale on the prefab
             // is replaced.
             enemy.transform.localScale = Vector3.one * sizeMultiplier;
-            
-            // Adjust collider radius proportionally
-            Collider2D col = enemy.GetComponent<Collider2D>();
-            if (col != null)
-            {
-                if (col is CircleCollider2D circleCol)
-                {
-                    // Collider size is in local space and already grows with localScale, so this
-                    // scales the collider a second time, by the square of the multiplier.
-                    circleCol.radius *= sizeMultiplier;
-                }
-                else if (col is BoxCollider2D boxCol)
-                {
-                    boxCol.size *= sizeMultiplier;
-                }
-            }
+            // The collider is in local space, so it grows with the scale alone.
         }
         
         // Apply color tint

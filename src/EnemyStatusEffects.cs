@@ -19,12 +19,12 @@ public class EnemyStatusEffects : MonoBehaviour
     
     void Start()
     {
-        Initialize();
+        if (enemy == null) Initialize();
     }
     
     /// <summary>
-    /// Public so a caller can capture the baseline before Start runs; the color and speed taken
-    /// here are what the effects restore.
+    /// Public so a caller can capture the baseline before Start runs, which then leaves it; the
+    /// color and speed taken here are what the effects restore.
     /// </summary>
     public void Initialize()
     {
@@ -87,10 +87,11 @@ public class EnemyStatusEffects : MonoBehaviour
         Rigidbody2D rb = GetComponent<Rigidbody2D>();
         if (rb != null)
         {
-            // Velocity is only zeroed once; anything that sets velocity during the 2 seconds will
-            // move the enemy anyway.
+            // The speed is held at zero for the 2 seconds, as SlowEffect lowers it, so the enemy's
+            // own movement cannot restart it.
             Vector2 savedVelocity = rb.linearVelocity;
             rb.linearVelocity = Vector2.zero;
+            enemy.moveSpeed = 0f;
             
             // Visual effect - blue tint
             if (spriteRenderer != null)
@@ -118,6 +119,7 @@ public class EnemyStatusEffects : MonoBehaviour
             if (enemy != null && rb != null)
             {
                 rb.linearVelocity = savedVelocity;
+                enemy.moveSpeed = originalSpeed;
             }
             
             if (spriteRenderer != null)

@@ -140,16 +140,13 @@ public class PlayerHealth : MonoBehaviour
         if (healthRegenRate > 0f && currentHealth < maxHealth && !isDead)
         {
             lastRegenTime += Time.deltaTime;
-            if (lastRegenTime >= 1f) // Regenerate once per second
+            // Heals each whole HP as soon as the time accumulated at this rate has earned it, so
+            // 0.5 HP/s heals 1 every 2 seconds; the time not yet turned into health is kept.
+            int regenAmount = Mathf.FloorToInt(lastRegenTime * healthRegenRate);
+            if (regenAmount > 0)
             {
-                // The rate is rounded per tick, so 0.4 HP/s heals nothing and 1.5 heals 2.
-                // Resetting to zero instead of subtracting 1 drops any extra frame time each tick.
-                int regenAmount = Mathf.RoundToInt(healthRegenRate);
-                if (regenAmount > 0)
-                {
-                    Heal(regenAmount);
-                }
-                lastRegenTime = 0f;
+                Heal(regenAmount);
+                lastRegenTime -= regenAmount / healthRegenRate;
             }
         }
         

@@ -119,9 +119,9 @@ public class Projectile : MonoBehaviour
         if (specialEffects != null && specialEffects.Contains(UpgradeSystem.UpgradeType.LingeringDamage))
         {
             // Deals damage/2 every 0.5s for 3s, which is 6 ticks: damage 10 gives 5 per tick, 30
-            // total. The coroutine lives on this projectile and ends when the projectile is
-            // destroyed.
-            StartCoroutine(ApplyLingeringDamage(enemy, damage / 2, 3f, 0.5f));
+            // total. The coroutine runs on the player's attack component, which outlives this
+            // projectile.
+            FindAnyObjectByType<PlayerAttack>().StartCoroutine(ApplyLingeringDamage(enemy, damage / 2, 3f, 0.5f));
         }
         
         // Apply chain lightning

@@ -197,7 +197,7 @@ public class PunchAttack : IAttackType
         DealDamage(position, direction, attackComponent);
     }
 
-    private IEnumerator ApplyLingeringDamage(Enemy enemy, int damagePerTick, float duration, float tickInterval)
+    public static IEnumerator ApplyLingeringDamage(Enemy enemy, int damagePerTick, float duration, float tickInterval)
     {
         // Stops early once the enemy is destroyed or dead; the first tick comes one interval after
         // the hit.

@@ -161,6 +161,9 @@ public class ScreenFader : MonoBehaviour
         // clear.
         yield return StartCoroutine(Fade(currentAlpha, 1f));
         SceneManager.LoadScene(sceneName);
+        // Wait a frame for the scene to load, then clear the overlay and time scale as OnEnable does.
+        yield return null;
+        OnEnable();
     }
 
     IEnumerator FadeOutAndLoadByIndex(int sceneIndex)

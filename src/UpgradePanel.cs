@@ -369,11 +369,14 @@ public class UpgradePanel : MonoBehaviour
     }
 
     /// <summary>
-    /// A button stays clickable during the fade-out, so a second click before the panel hides would
-    /// apply a second upgrade and start another fade.
+    /// The cards are cleared on the first pick, so a second click before the panel hides does
+    /// nothing.
     /// </summary>
     void OnUpgradeSelected(UpgradeSystem.UpgradeType upgradeType)
     {
+        if (currentButtons.Count == 0) return;
+        ClearButtons();
+
         // Play upgrade sound
         if (audioSource != null && upgradeSound != null)
         {

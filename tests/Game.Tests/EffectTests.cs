@@ -31,6 +31,23 @@ public class EffectTests
         Assert.Equal(30, enemy.currentHealth);
     }
 
+    [Theory]
+    [InlineData(U.AutoAimAttack)]
+    [InlineData(U.DashAttack)]
+    public void AutoAimAndDashHitAndPoisonAnEnemyInTheirPath(U weapon)
+    {
+        Arena.Begin();
+        var enemy = Arena.Enemy(0f, 1.3f);
+        Arena.Pick(U.LingeringDamage);
+        Arena.Pick(weapon);
+        Arena.AttackToward(0f, 5f);
+        Play.Seconds(0.4f);
+        Assert.Equal(40, enemy.currentHealth);
+        Arena.Pick(U.PunchAttack);
+        Play.Seconds(3f);
+        Assert.Equal(10, enemy.currentHealth);
+    }
+
     [Fact]
     public void LifestealHealsThePlayerOnAKill()
     {
@@ -73,6 +90,23 @@ public class EffectTests
         Assert.Contains(ring, e => e.moveSpeed == 1f);
         Assert.Contains(ring, e => e.currentHealth < 40);
         Assert.NotEmpty(frozen);
+    }
+
+    [Fact]
+    public void AFreezeAfterASlowHoldsTheEnemyForTwoSecondsThenGivesBackItsFullSpeed()
+    {
+        Arena.Begin();
+        var enemy = Arena.Enemy(4f, 0f, speed: 2f);
+        Play.Frames(1);
+        var effects = enemy.gameObject.AddComponent<EnemyStatusEffects>();
+        effects.Initialize();
+        effects.ApplySlow(0.5f);
+        effects.ApplyFreeze();
+        Play.Seconds(1.5f);
+        Assert.Equal(4f, enemy.transform.position.x, 2);
+        Play.Seconds(1f);
+        Assert.Equal(2f, enemy.moveSpeed);
+        Assert.True(enemy.transform.position.x < 3.5f);
     }
 
     [Fact]

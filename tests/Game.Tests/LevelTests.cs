@@ -24,7 +24,7 @@ public class LevelTests
     }
 
     [Fact]
-    public void ALevelUpPausesOnThreeCardsAndTheThirdPickAppliesAndListsIt()
+    public void ALevelUpPausesOnThreeCardsAndTheThirdPickAloneAppliesAndListsIt()
     {
         Random.InitState(5);
         Play.Start("GameScene");
@@ -37,6 +37,7 @@ public class LevelTests
         Assert.StartsWith("Enemy Spawn Increase", cards[2].GetComponentInChildren<Text>().text);
         Assert.StartsWith("there are 3 active Button or Toggle named UpgradeButton", Program.Run("press UpgradeButton 4"));
         Play.Do("press UpgradeButton 3");
+        Program.Run("press UpgradeButton");
         Play.Seconds(0.5f);
         Assert.Equal(1f, Time.timeScale);
         Assert.False(GameObject.Find("HUD").transform.Find("UpgradePanel").gameObject.activeSelf);
@@ -82,8 +83,7 @@ public class LevelTests
         health.TakeDamage(10);
         Assert.Equal(81, health.currentHealth);
         Upgrades.ApplyUpgrade(UpgradeSystem.UpgradeType.HealthRegeneration);
-        Upgrades.ApplyUpgrade(UpgradeSystem.UpgradeType.HealthRegeneration);
-        Play.Seconds(2.1f);
+        Play.Seconds(4.1f);
         Assert.Equal(83, health.currentHealth);
     }
 

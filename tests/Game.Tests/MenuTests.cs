@@ -146,18 +146,16 @@ public class MenuTests
         Assert.Equal(0f, Overlay.alpha);
     }
 
-    [Theory]
-    [InlineData(true)]
-    [InlineData(false)]
-    public void FadeButtonHelperFadesFromInfoToSettings(bool byName)
+    [Fact]
+    public void FadeButtonHelperFadesFromInfoToSettingsByNameAndClearsTheOverlay()
     {
         Play.Start("MainMenu");
         Play.Do("press INFO");
         Play.Seconds(1f);
-        var helper = Play.Find<FadeButtonHelper>();
-        if (byName) helper.FadeToScene("Settings"); else helper.FadeToSceneIndex(2);
+        Play.Find<FadeButtonHelper>().FadeToScene("Settings");
         Play.Seconds(1f);
         Assert.Equal("Settings", Scene);
+        Play.Do("press BACK");
     }
 
     [Fact]

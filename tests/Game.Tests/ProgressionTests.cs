@@ -50,6 +50,7 @@ public class ProgressionTests
         Play.Seconds(3.5f);
         var special = Assert.Single(Enemies("Enemy_Special"));
         Assert.Equal(Vector3.one * 1.5f, special.transform.localScale);
+        Assert.Equal(0.75f, special.GetComponent<Collider2D>().bounds.extents.x, 3);
         Assert.Equal((100, 15), (special.maxHealth, special.damage));
         Assert.Equal(2.4f, special.moveSpeed, 3);
         Assert.Equal(new Color(0.6f, 0.4f, 1f, 0.3f), special.transform.Find("ColorGlow").GetComponent<SpriteRenderer>().color);
@@ -104,6 +105,16 @@ public class ProgressionTests
         Play.Seconds(2.5f);
         Assert.NotNull(GameObject.Find("BossProjectile"));
         Assert.True(health.currentHealth < health.maxHealth);
+    }
+
+    [Fact]
+    public void TheBossSpawnsTenUnitsFromThePlayerTowardTheMapsCentre()
+    {
+        StartGame(60f);
+        Play.Player.transform.position = new Vector3(45f, 0f, 0f);
+        Play.Find<BossSpawner>().requiredDifficultyLevel = 0;
+        Play.Frames(2);
+        Assert.Equal(35f, GameObject.Find("Boss").transform.position.x, 0);
     }
 
     [Fact]
