@@ -101,7 +101,6 @@ public static class Scenes
 
         var panel = Child("UpgradePanel", hud.transform);
         Stretch(panel.AddComponent<Image>()).color = new Color(0f, 0f, 0f, 0.8f);
-        upgradePanel.canvasGroup = panel.AddComponent<CanvasGroup>();
         upgradePanel.panelObject = panel;
         upgradePanel.titleText = Label("Title", panel.transform, "");
         upgradePanel.buttonContainer = Child("ButtonContainer", panel.transform).AddComponent<RectTransform>();

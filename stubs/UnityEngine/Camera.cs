@@ -1,13 +1,11 @@
-// Stand-in for the Unity engine: Camera, with orthographic (and perspective) screen, viewport and world conversions.
-using System;
-
+// Stand-in for the Unity engine: Camera, with orthographic screen, viewport and world conversions
+// (the host's camera is orthographic; perspective is not modelled).
 namespace UnityEngine
 {
     public sealed class Camera : Behaviour
     {
-        public bool orthographic = true;
+        public bool orthographic;
         public float orthographicSize = 5f;
-        public float fieldOfView = 60f;
 
         public static Camera main
         {
@@ -21,12 +19,9 @@ namespace UnityEngine
 
         public float aspect => Screen.width / (float)Screen.height;
 
-        // Half the view height at the given depth in front of the camera.
-        float HalfHeight(float depth) => orthographic ? orthographicSize : depth * MathF.Tan(fieldOfView * 0.5f * MathF.PI / 180f);
-
         public Vector3 ViewportToWorldPoint(Vector3 p)
         {
-            float h = HalfHeight(p.z), w = h * aspect;
+            float h = orthographicSize, w = h * aspect;
             var local = new Vector3((p.x - 0.5f) * 2f * w, (p.y - 0.5f) * 2f * h, p.z);
             return transform.position + transform.rotation * local;
         }
@@ -34,7 +29,7 @@ namespace UnityEngine
         public Vector3 WorldToViewportPoint(Vector3 position)
         {
             Vector3 local = Quaternion.Inverse(transform.rotation) * (position - transform.position);
-            float h = HalfHeight(local.z), w = h * aspect;
+            float h = orthographicSize, w = h * aspect;
             return new Vector3(local.x / (2f * w) + 0.5f, local.y / (2f * h) + 0.5f, local.z);
         }
 

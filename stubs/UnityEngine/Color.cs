@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Color (float RGBA) and Color32 (byte RGBA).
+// Stand-in for the Unity engine: Color (float RGBA).
 using System;
 using System.Globalization;
 

@@ -187,11 +187,11 @@ namespace UnityEngine
                 .Concat(objects.Where(g => g.dontDestroy && !g.isAsset && !g.destroyed));
         }
 
-        internal static IEnumerable<T> FindAll<T>(bool includeInactive = false) where T : Object
+        internal static IEnumerable<T> FindAll<T>() where T : Object
         {
             foreach (var go in SceneObjects().ToList())
             {
-                if (!includeInactive && !go.activeInHierarchy) continue;
+                if (!go.activeInHierarchy) continue;
                 if (go is T g) yield return g;
                 foreach (var c in go.components) if (c is T t && !c.destroyed) yield return t;
             }

@@ -110,19 +110,7 @@ namespace UnityEngine.EventSystems
             return null;
         }
 
-        static bool Above(Canvas a, Canvas b)
-        {
-            bool ao = RootMode(a) == RenderMode.ScreenSpaceOverlay, bo = RootMode(b) == RenderMode.ScreenSpaceOverlay;
-            if (ao != bo) return ao;
-            return a.effectiveSortingOrder > b.effectiveSortingOrder;
-        }
-
-        static RenderMode RootMode(Canvas c)
-        {
-            Canvas root = c;
-            for (var t = c.transform.parent; t != null; t = t.parent) { var p = t.GetComponent<Canvas>(); if (p != null) root = p; }
-            return root.renderMode;
-        }
+        static bool Above(Canvas a, Canvas b) => a.effectiveSortingOrder > b.effectiveSortingOrder;
 
         // Depth-first sibling order within one hierarchy: later means drawn on top.
         static bool DrawnLater(Transform a, Transform b)

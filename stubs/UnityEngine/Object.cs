@@ -52,8 +52,7 @@ namespace UnityEngine
         static T Clone<T>(T original, (Vector3, Quaternion)? place, Transform parent, bool worldStays) where T : Object
         {
             if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null) return original;
+            var source = (GameObject)(Object)original;
             var map = new Dictionary<Object, Object>();
             GameObject copy = CopyHierarchy(source, map);
             copy.name = source.name + "(Clone)";
@@ -62,7 +61,7 @@ namespace UnityEngine
             if (parent != null) copy.transform.SetParent(parent, worldStays && place == null);
             if (place != null) { copy.transform.position = place.Value.Item1; copy.transform.rotation = place.Value.Item2; }
             Engine.Awaken(copy);
-            return original is GameObject ? (T)(Object)copy : (T)map[original];
+            return (T)(Object)copy;
         }
 
         static GameObject CopyHierarchy(GameObject source, Dictionary<Object, Object> map)

@@ -5,45 +5,29 @@ using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    public enum RigidbodyType2D { Dynamic = 0, Static = 2 }
-
-    [Flags]
-    public enum RigidbodyConstraints2D { FreezePositionX = 1, FreezePositionY = 2, FreezeRotation = 4 }
+    // Bodies are dynamic and never spin here, so FreezeRotation is all the constraints there are.
+    public enum RigidbodyConstraints2D { FreezeRotation = 4 }
 
     public sealed class Rigidbody2D : Component
     {
         Vector2 m_Velocity;
-        public float angularVelocity;
         public float gravityScale = 1f;
         public RigidbodyConstraints2D constraints;
-        public RigidbodyType2D bodyType = RigidbodyType2D.Dynamic;
         [NonSerialized] bool hasMove;
         [NonSerialized] Vector2 movePos;
 
         public Vector2 linearVelocity { get => m_Velocity; set => m_Velocity = value; }
         public void MovePosition(Vector2 position) { movePos = position; hasMove = true; }
 
-        internal bool IsDynamic => bodyType == RigidbodyType2D.Dynamic;
-
         internal void Step(float dt)
         {
-            if (bodyType == RigidbodyType2D.Static) { hasMove = false; return; }
-            if (IsDynamic) m_Velocity += Physics2D.gravity * gravityScale * dt;
-            if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) m_Velocity.x = 0f;
-            if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) m_Velocity.y = 0f;
+            m_Velocity += Physics2D.gravity * gravityScale * dt;
             Vector3 p = transform.position;
             if (hasMove) { hasMove = false; transform.position = new Vector3(movePos.x, movePos.y, p.z); }
             else if (m_Velocity.x != 0f || m_Velocity.y != 0f) transform.position = new Vector3(p.x + m_Velocity.x * dt, p.y + m_Velocity.y * dt, p.z);
-            if ((constraints & RigidbodyConstraints2D.FreezeRotation) == 0 && angularVelocity != 0f)
-                transform.rotation = Quaternion.Euler(0f, 0f, angularVelocity * dt) * transform.rotation;
         }
 
-        internal void Push(Vector2 d)
-        {
-            if ((constraints & RigidbodyConstraints2D.FreezePositionX) != 0) d.x = 0f;
-            if ((constraints & RigidbodyConstraints2D.FreezePositionY) != 0) d.y = 0f;
-            transform.position += new Vector3(d.x, d.y, 0f);
-        }
+        internal void Push(Vector2 d) { transform.position += new Vector3(d.x, d.y, 0f); }
     }
 
     internal struct Shape2D { public Vector2 c, h; public float r; public bool circle; }
@@ -107,28 +91,21 @@ namespace UnityEngine
 
     public class Collision2D
     {
-        internal Collision2D(Collider2D other, Collider2D self)
+        internal Collision2D(Collider2D other)
         {
-            collider = other; otherCollider = self;
-            rigidbody = other.attachedRigidbody; otherRigidbody = self.attachedRigidbody;
+            collider = other; rigidbody = other.attachedRigidbody;
             gameObject = other.gameObject; transform = other.gameObject.transform;
         }
         public Collider2D collider { get; }
-        public Collider2D otherCollider { get; }
         public Rigidbody2D rigidbody { get; }
-        public Rigidbody2D otherRigidbody { get; }
         public GameObject gameObject { get; }
         public Transform transform { get; }
     }
 
     public struct LayerMask
     {
-        static readonly string[] builtin = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI" };
-        public static int NameToLayer(string layerName)
-        {
-            for (int i = 0; i < builtin.Length; i++) if (builtin[i].Length > 0 && builtin[i] == layerName) return i;
-            return -1;
-        }
+        // Only the Default layer (0) is asked for by name.
+        public static int NameToLayer(string layerName) => layerName == "Default" ? 0 : -1;
     }
 
     public static class Physics2D
@@ -155,17 +132,9 @@ namespace UnityEngine
             gravity = new Vector2(0f, -9.81f);
         }
 
-        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2, bool ignore = true)
-        {
-            if (collider1 == null || collider2 == null) { Debug.LogError("Cannot ignore collisions with a null collider."); return; }
-            if (ignore) ignoredPairs.Add((collider1, collider2)); else ignoredPairs.Remove((collider1, collider2));
-        }
+        public static void IgnoreCollision(Collider2D collider1, Collider2D collider2) { ignoredPairs.Add((collider1, collider2)); }
 
-        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true)
-        {
-            if (layer1 < 0 || layer1 > 31 || layer2 < 0 || layer2 > 31) { Debug.LogError("Layer numbers must be between 0 and 31."); return; }
-            ignoredLayers[layer1, layer2] = ignoredLayers[layer2, layer1] = ignore;
-        }
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore) { ignoredLayers[layer1, layer2] = ignoredLayers[layer2, layer1] = ignore; }
 
         public static Collider2D[] OverlapCircleAll(Vector2 point, float radius, int layerMask = DefaultRaycastLayers)
         {
@@ -226,8 +195,7 @@ namespace UnityEngine
                         if (Separation(shapes[i], shapes[j], out _) <= 0f) now.Add(((a, b), true));
                         continue;
                     }
-                    bool da = ra != null && ra.IsDynamic, db = rb != null && rb.IsDynamic;
-                    if (!da && !db) continue;
+                    bool da = ra != null, db = rb != null;
                     float sep = Separation(shapes[i], shapes[j], out Vector2 nrm);
                     if (sep < 0f)
                     {
@@ -281,7 +249,7 @@ namespace UnityEngine
         static void Send(Collider2D self, Collider2D other, string msg, bool trigger)
         {
             if (!Live(self)) return;
-            object arg = trigger ? other : new Collision2D(other, self);
+            object arg = trigger ? other : new Collision2D(other);
             var go = self.gameObject;
             var body = self.attachedRigidbody;
             go.SendMessageToScripts(msg, arg);

@@ -17,16 +17,11 @@ namespace UnityEngine
         public Texture2D(int width, int height)
         {
             name = "";
-            if (width < 0 || height < 0) throw new ArgumentException("Texture dimensions must not be negative.");
             this.width = width; this.height = height;
             pixels = new Color[width * height];
         }
 
-        public void SetPixels(Color[] colors)
-        {
-            if (colors == null || colors.Length < pixels.Length) { Debug.LogError("SetPixels: array size does not match the texture size."); return; }
-            Array.Copy(colors, pixels, pixels.Length);
-        }
+        public void SetPixels(Color[] colors) { Array.Copy(colors, pixels, pixels.Length); }
         public void Apply(bool updateMipmaps = true, bool makeNoLongerReadable = false) { }
     }
 
@@ -41,13 +36,6 @@ namespace UnityEngine
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
         {
-            if (texture == null) { Debug.LogError("Sprite.Create: texture is null."); return null; }
-            if (rect.xMin < 0 || rect.yMin < 0 || rect.xMax > texture.width || rect.yMax > texture.height)
-            {
-                Debug.LogError("Could not create sprite: the rect lies outside the texture.");
-                return null;
-            }
-            if (pixelsPerUnit <= 0f) { Debug.LogError("Sprite.Create: pixelsPerUnit must be greater than 0."); return null; }
             return new Sprite { name = "", texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit };
         }
 
@@ -85,16 +73,15 @@ namespace UnityEngine
             get { if (m_Material == null) m_Material = new Material(Shader.Find("Sprites/Default")); return m_Material; }
             set => m_Material = value;
         }
-        public virtual Bounds bounds => new Bounds(transform.position, Vector3.zero);
     }
 
     public sealed class SpriteRenderer : Renderer
     {
         public Sprite sprite;
         public Color color = Color.white;
-        public bool flipX, flipY;
+        public bool flipX;
 
-        public override Bounds bounds
+        public Bounds bounds
         {
             get
             {
@@ -103,7 +90,6 @@ namespace UnityEngine
                 Bounds local = sprite.bounds;
                 Vector3 s = t.lossyScale, c = local.center, e = local.extents;
                 if (flipX) c.x = -c.x;
-                if (flipY) c.y = -c.y;
                 Vector3 center = t.position + t.rotation * new Vector3(c.x * s.x, c.y * s.y, 0f);
                 Vector3 ax = t.rotation * Vector3.right;
                 float hx = Math.Abs(e.x * s.x), hy = Math.Abs(e.y * s.y), cs = Math.Abs(ax.x), sn = Math.Abs(ax.y);
@@ -119,28 +105,8 @@ namespace UnityEngine
         public float startWidth = 1f, endWidth = 1f;
         public bool useWorldSpace = true;
 
-        public int positionCount
-        {
-            get => positions.Length;
-            set { if (value < 0) value = 0; Array.Resize(ref positions, value); }
-        }
-        public void SetPosition(int index, Vector3 position)
-        {
-            if (index < 0 || index >= positions.Length) { Debug.LogError("LineRenderer.SetPosition index out of bounds!"); return; }
-            positions[index] = position;
-        }
-
-        public override Bounds bounds
-        {
-            get
-            {
-                if (positions.Length == 0) return new Bounds(transform.position, Vector3.zero);
-                Vector3 World(Vector3 p) => useWorldSpace ? p : transform.position + transform.rotation * Vector3.Scale(p, transform.lossyScale);
-                var b = new Bounds(World(positions[0]), Vector3.zero);
-                for (int i = 1; i < positions.Length; i++) b.Encapsulate(World(positions[i]));
-                return b;
-            }
-        }
+        public int positionCount { get => positions.Length; set => Array.Resize(ref positions, value); }
+        public void SetPosition(int index, Vector3 position) { positions[index] = position; }
     }
 
     public sealed class Gradient
@@ -169,12 +135,8 @@ namespace UnityEngine
 
     public struct Keyframe
     {
-        public float time, value, inTangent, outTangent;
-        public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
-        public Keyframe(float time, float value, float inTangent, float outTangent)
-        {
-            this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent;
-        }
+        public float time, value;
+        public Keyframe(float time, float value) { this.time = time; this.value = value; }
     }
 
     public sealed class AnimationCurve

@@ -44,8 +44,6 @@ namespace UnityEngine
     public sealed class AudioClip : Object
     {
         public float length { get; private set; }
-        public int frequency { get; private set; }
-        public int channels { get; private set; }
 
         // Reads the length from the WAV header: the data chunk's size over the bytes per second.
         internal static AudioClip FromWav(string name, byte[] data)
@@ -56,12 +54,7 @@ namespace UnityEngine
             {
                 string id = System.Text.Encoding.ASCII.GetString(data, pos, 4);
                 int size = BitConverter.ToInt32(data, pos + 4);
-                if (id == "fmt ")
-                {
-                    clip.channels = BitConverter.ToInt16(data, pos + 10);
-                    clip.frequency = BitConverter.ToInt32(data, pos + 12);
-                    bytesPerSecond = BitConverter.ToInt32(data, pos + 16);
-                }
+                if (id == "fmt ") bytesPerSecond = BitConverter.ToInt32(data, pos + 16);
                 else if (id == "data" && bytesPerSecond > 0) clip.length = size / (float)bytesPerSecond;
                 pos += 8 + size + (size & 1);
             }

@@ -13,7 +13,7 @@ namespace UnityEngine
         public static float unscaledDeltaTime { get; private set; }
         public static int frameCount { get; private set; }
         public static float deltaTime { get { return inFixedStep ? fixedDelta : scaledDelta; } }
-        public static float fixedDeltaTime { get { return fixedDelta; } set { fixedDelta = value; } }
+        public static float fixedDeltaTime { get { return fixedDelta; } }
         public static float timeScale
         {
             get { return scale; }

@@ -20,7 +20,6 @@ namespace TMPro
         public class OptionData
         {
             public string text;
-            public OptionData() { }
         }
         [Serializable] public class DropdownEvent : UnityEvent<int> { }
 

@@ -15,10 +15,9 @@ namespace UnityEngine
     {
         public RenderMode renderMode = RenderMode.ScreenSpaceOverlay;
         public int sortingOrder;
-        public bool overrideSorting;
         Canvas parentCanvas => transform.parent == null ? null : UI.UIUtil.NearestCanvas(transform.parent);
-        // The order it is drawn in: a nested canvas without overrideSorting draws with its root.
-        internal int effectiveSortingOrder { get { var c = this; while (!c.overrideSorting && c.parentCanvas != null) c = c.parentCanvas; return c.sortingOrder; } }
+        // The order it is drawn in: a nested canvas draws with its root.
+        internal int effectiveSortingOrder { get { var c = this; while (c.parentCanvas != null) c = c.parentCanvas; return c.sortingOrder; } }
     }
 
     public sealed class CanvasGroup : Behaviour
@@ -87,13 +86,11 @@ namespace UnityEngine.UI
         public int resizeTextMaxSize = 40;
     }
 
-    public class Shadow : MonoBehaviour
+    public class Outline : MonoBehaviour
     {
         public Color effectColor = new Color(0f, 0f, 0f, 0.5f);
         public Vector2 effectDistance = new Vector2(1f, -1f);
     }
-
-    public class Outline : Shadow { }
 
     [RequireComponent(typeof(Canvas))]
     public class GraphicRaycaster : MonoBehaviour { }
@@ -110,18 +107,7 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
-        public float colorMultiplier, fadeDuration;
-        public static ColorBlock defaultColorBlock => new ColorBlock
-        {
-            normalColor = new Color(1f, 1f, 1f, 1f),
-            highlightedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f),
-            pressedColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 1f),
-            selectedColor = new Color(245f / 255f, 245f / 255f, 245f / 255f, 1f),
-            disabledColor = new Color(200f / 255f, 200f / 255f, 200f / 255f, 128f / 255f),
-            colorMultiplier = 1f,
-            fadeDuration = 0.1f,
-        };
+        public Color normalColor, highlightedColor, pressedColor;
     }
 
     [RequireComponent(typeof(RectTransform))]
@@ -129,7 +115,7 @@ namespace UnityEngine.UI
     {
         public bool interactable = true;
         public Graphic targetGraphic;
-        public ColorBlock colors = ColorBlock.defaultColorBlock;
+        public ColorBlock colors;
         // Interactable itself and through every CanvasGroup that acts on it.
         public bool IsInteractable()
         {
@@ -154,13 +140,7 @@ namespace UnityEngine.UI
         public ToggleEvent onValueChanged = new ToggleEvent();
         public Graphic graphic;
         bool m_IsOn;
-        public bool isOn { get => m_IsOn; set => Set(value, true); }
-        void Set(bool value, bool notify)
-        {
-            if (m_IsOn == value) return;
-            m_IsOn = value;
-            if (notify) onValueChanged.Invoke(m_IsOn);
-        }
+        public bool isOn { get => m_IsOn; set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(m_IsOn); } }
         internal void Press() { if (isActiveAndEnabled && IsInteractable()) isOn = !isOn; }
     }
 

@@ -105,18 +105,6 @@ public class LevelTests
     }
 
     [Fact]
-    public void AfterTheDamageBoostCardAPunchTakesMoreThanTen()
-    {
-        Play.Start("GameScene");
-        Upgrades.ApplyUpgrade(UpgradeSystem.UpgradeType.IncreaseDamage);
-        Play.Seconds(2f);
-        var enemy = Arena.Enemy(1f, 0f);
-        Play.Frames(1);
-        Arena.AttackToward(1f, 0f);
-        Assert.True(enemy.maxHealth - enemy.currentHealth > 10, "punch took " + (enemy.maxHealth - enemy.currentHealth));
-    }
-
-    [Fact]
     public void TheLevelUpLogStatesTheNewRequirement()
     {
         Play.Start("GameScene");

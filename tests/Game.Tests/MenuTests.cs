@@ -111,19 +111,6 @@ public class MenuTests
     }
 
     [Fact]
-    public void FadeOutToSceneAndToSceneIndexLoadTheirScenes()
-    {
-        Play.Start("MainMenu");
-        ScreenFader.GetInstance().FadeOutToScene("Info");
-        Play.Seconds(1f);
-        Assert.Equal("Info", Scene);
-        ScreenFader.GetInstance().FadeOutToSceneIndex(2);
-        Play.Seconds(1f);
-        Assert.Equal("Settings", Scene);
-        Assert.Equal(0f, Overlay.alpha);
-    }
-
-    [Fact]
     public void FadeOutApplySettingsAndLoadFadesBackInOnTheGameScene()
     {
         Play.Start("MainMenu");

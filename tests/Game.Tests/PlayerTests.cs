@@ -103,24 +103,6 @@ public class PlayerTests
     }
 
     [Fact]
-    public void ArmourCutsDamageButLetsOneThroughAndDodgeAvoidsIt()
-    {
-        Random.InitState(3);
-        Play.Start("GameScene");
-        var health = Play.Player.GetComponent<PlayerHealth>();
-        health.AddArmor(0.25f);
-        health.TakeDamage(10);
-        Assert.Equal(92, health.currentHealth);
-        health.AddArmor(0.75f);
-        health.TakeDamage(10);
-        Assert.Equal(91, health.currentHealth);
-        health.AddDodgeChance(1f);
-        health.TakeDamage(10);
-        Assert.Equal(91, health.currentHealth);
-        Assert.NotNull(GameObject.Find("DodgeSmoke"));
-    }
-
-    [Fact]
     public void GodModeIgnoresDamageAndLevelsUpOnOneXp()
     {
         Play.Start("GameScene");

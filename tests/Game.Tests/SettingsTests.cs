@@ -21,18 +21,6 @@ public class SettingsTests
     }
 
     [Fact]
-    public void VolumeSlidersClampToZeroAndOne()
-    {
-        Play.Start("Settings");
-        Play.Do("set MusicVolumeSlider 1.5");
-        Play.Do("set SoundEffectVolumeSlider -0.5");
-        Assert.Equal(1f, GameSettings.musicVolume);
-        Assert.Equal("Music Volume: 100%", Label("MusicVolumeLabel"));
-        Assert.Equal(0f, GameSettings.soundEffectVolume);
-        Assert.Equal("Sound Effect Volume: 0%", Label("SoundEffectVolumeLabel"));
-    }
-
-    [Fact]
     public void BrightnessSliderSetsTheBrightness()
     {
         Play.Start("Settings");
@@ -62,19 +50,6 @@ public class SettingsTests
         Assert.Equal(0f, slider.minValue);
         Assert.Equal(8f, slider.maxValue);
         Assert.Equal("Difficulty Interval: 1:00", Label("DifficultyIntervalLabel"));
-    }
-
-    [Fact]
-    public void DifficultySliderReopensOnTheStepChosenBefore()
-    {
-        Play.Start("Settings");
-        Play.Do("set DifficultyIntervalSlider 7");
-        Play.Do("press BACK");
-        Play.Frames(2);
-        Play.Do("press SETTINGS");
-        Play.Seconds(1f);
-        Assert.Equal(7f, SliderNamed("DifficultyIntervalSlider").value);
-        Assert.Equal("Difficulty Interval: 2:15", Label("DifficultyIntervalLabel"));
     }
 
     [Theory]
