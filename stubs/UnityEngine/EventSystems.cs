@@ -48,7 +48,7 @@ namespace UnityEngine.EventSystems
                     foreach (var s in root.GetComponentsInChildren<Selectable>())
                         if (kind(s) && s.name == name && s.gameObject.activeInHierarchy) found.Add(s);
             if (found.Count == 0) return "no active " + kindName + " named " + name;
-            if (nth < 1 || nth > found.Count) return "there are " + found.Count + " active " + kindName + " named " + name + ", not " + nth;
+            if (nth < 1 || nth > found.Count) return "no " + kindName + " number " + nth + " named " + name + " (" + found.Count + " active)";
             Selectable target = found[nth - 1];
             if (!HasInputModule()) return "no EventSystem with an input module";
             Canvas canvas = UIUtil.NearestCanvas(target.transform);

@@ -35,7 +35,7 @@ public class LevelTests
         Assert.Equal(3, cards.Length);
         Assert.StartsWith("Health Boost", cards[0].GetComponentInChildren<Text>().text);
         Assert.StartsWith("Enemy Spawn Increase", cards[2].GetComponentInChildren<Text>().text);
-        Assert.StartsWith("there are 3 active Button or Toggle named UpgradeButton", Program.Run("press UpgradeButton 4"));
+        Assert.Equal("no Button or Toggle number 4 named UpgradeButton (3 active)", Program.Run("press UpgradeButton 4"));
         Play.Do("press UpgradeButton 3");
         Program.Run("press UpgradeButton");
         Play.Seconds(0.5f);
