@@ -171,6 +171,7 @@ public class DashAttack : IAttackType
         // Check for enemies in path
         Enemy[] allEnemies = Object.FindObjectsByType<Enemy>(FindObjectsSortMode.None);
         Collider2D playerCollider = attackComponent.GetComponent<Collider2D>();
+        float playerHalfWidth = playerCollider != null ? playerCollider.bounds.extents.x : 0f;
         
         foreach (Enemy enemy in allEnemies)
         {
@@ -178,7 +179,7 @@ public class DashAttack : IAttackType
             
             // Contact distance: the half-widths of the player's and the enemy's colliders, as scaled.
             Collider2D enemyCollider = enemy.GetComponent<Collider2D>();
-            float checkRadius = (playerCollider != null ? playerCollider.bounds.extents.x : 0f) + (enemyCollider != null ? enemyCollider.bounds.extents.x : 0f);
+            float checkRadius = playerHalfWidth + (enemyCollider != null ? enemyCollider.bounds.extents.x : 0f);
             float distance = Vector3.Distance(position, enemy.transform.position);
             if (distance <= checkRadius)
             {

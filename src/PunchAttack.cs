@@ -332,7 +332,7 @@ public class PunchAttack : IAttackType
     /// Same hop rule as the other attacks: nearest unhit enemy within 3 units, damage halving on
     /// each hop, at most 4 hops from DealDamage.
     /// </summary>
-    private void ChainLightning(Vector3 position, int damage, int maxChains, HashSet<Enemy> hitEnemies, PlayerAttack attackComponent)
+    public static void ChainLightning(Vector3 position, int damage, int maxChains, HashSet<Enemy> hitEnemies, PlayerAttack attackComponent)
     {
         if (maxChains <= 0) return;
         
@@ -373,7 +373,7 @@ public class PunchAttack : IAttackType
         }
     }
     
-    private void CreateLightningEffect(Vector3 start, Vector3 end)
+    private static void CreateLightningEffect(Vector3 start, Vector3 end)
     {
         GameObject lightningObj = new GameObject("Lightning");
         LineRenderer lr = lightningObj.AddComponent<LineRenderer>();

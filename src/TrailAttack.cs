@@ -164,28 +164,13 @@ public class TrailAttack : IAttackType
             // Apply lingering damage: damage/2 every 0.5 s for 3 s
             if (specialEffects.Contains(UpgradeSystem.UpgradeType.LingeringDamage))
             {
-                attackComponent.StartCoroutine(ApplyLingeringDamage(enemy, damage / 2, 3f, 0.5f));
+                attackComponent.StartCoroutine(PunchAttack.ApplyLingeringDamage(enemy, damage / 2, 3f, 0.5f));
             }
 
             // Apply chain lightning: up to 4 hops at half damage, never back to the struck enemy
             if (specialEffects.Contains(UpgradeSystem.UpgradeType.ChainLightning))
             {
-                ChainLightning(enemy.transform.position, damage / 2, 4, new HashSet<Enemy> { enemy });
-            }
-        }
-    }
-
-    private IEnumerator ApplyLingeringDamage(Enemy enemy, int damagePerTick, float duration, float tickInterval)
-    {
-        float elapsed = 0f;
-        while (elapsed < duration && enemy != null && !enemy.IsDead())
-        {
-            yield return new WaitForSeconds(tickInterval);
-            elapsed += tickInterval;
-            // Re-checked after the wait, as the enemy may have died in the meantime.
-            if (enemy != null && !enemy.IsDead())
-            {
-                enemy.TakeDamage(damagePerTick);
+                PunchAttack.ChainLightning(enemy.transform.position, damage / 2, 4, new HashSet<Enemy> { enemy }, attackComponent);
             }
         }
     }
@@ -214,57 +199,6 @@ public class TrailAttack : IAttackType
                 statusEffects.ApplySlow(0.5f); // 50% slow
                 break;
         }
-    }
-
-    /// <summary>
-    /// Same hop rule as the other attacks: nearest unhit living enemy within 3 units, damage
-    /// halving on each hop.
-    /// </summary>
-    private void ChainLightning(Vector3 position, int chainDamage, int maxChains, HashSet<Enemy> hitEnemies)
-    {
-        if (maxChains <= 0) return;
-
-        Enemy[] allEnemies = Object.FindObjectsByType<Enemy>(FindObjectsSortMode.None);
-        Enemy closestEnemy = null;
-        float closestDistance = 3f; // Chain range
-        foreach (Enemy enemy in allEnemies)
-        {
-            if (enemy == null || enemy.IsDead() || hitEnemies.Contains(enemy)) continue;
-
-            float distance = Vector3.Distance(position, enemy.transform.position);
-            if (distance <= closestDistance)
-            {
-                closestEnemy = enemy;
-                closestDistance = distance;
-            }
-        }
-
-        if (closestEnemy != null)
-        {
-            hitEnemies.Add(closestEnemy);
-            closestEnemy.TakeDamage(chainDamage);
-            CreateLightningEffect(position, closestEnemy.transform.position);
-            ChainLightning(closestEnemy.transform.position, chainDamage / 2, maxChains - 1, hitEnemies);
-        }
-    }
-
-    private void CreateLightningEffect(Vector3 start, Vector3 end)
-    {
-        GameObject lightning = new GameObject("Lightning");
-        LineRenderer lr = lightning.AddComponent<LineRenderer>();
-        lr.material = new Material(Shader.Find("Sprites/Default"));
-        Color lightningColor = new Color(1f, 1f, 0.5f, 1f); // Yellow lightning
-        lr.startColor = lightningColor;
-        lr.endColor = lightningColor;
-        lr.startWidth = 0.1f;
-        lr.endWidth = 0.05f;
-        lr.positionCount = 2;
-        lr.useWorldSpace = true;
-        lr.sortingOrder = 100;
-        lr.SetPosition(0, start);
-        lr.SetPosition(1, end);
-
-        Object.Destroy(lightning, 0.2f);
     }
 
     public int GetDamage() => damage;
