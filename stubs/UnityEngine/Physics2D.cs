@@ -23,7 +23,7 @@ namespace UnityEngine
         {
             m_Velocity += Physics2D.gravity * gravityScale * dt;
             Vector3 p = transform.position;
-            if (hasMove) { hasMove = false; transform.position = new Vector3(movePos.x, movePos.y, p.z); }
+            if (hasMove) { hasMove = false; Physics2D.Sweep(this, movePos - new Vector2(p.x, p.y)); }
             else if (m_Velocity.x != 0f || m_Velocity.y != 0f) transform.position = new Vector3(p.x + m_Velocity.x * dt, p.y + m_Velocity.y * dt, p.z);
         }
 
@@ -155,6 +155,29 @@ namespace UnityEngine
         }
 
         static bool Live(Component c) => !ReferenceEquals(c, null) && !c.destroyed && c.gameObject != null && c.gameObject.activeInHierarchy;
+
+        // A MovePosition goes through the world in steps of at most 0.1, each pushed back out of the static
+        // solid colliders it enters, so a wall stops it however far beyond the wall the position lies.
+        internal static void Sweep(Rigidbody2D body, Vector2 d)
+        {
+            var own = new List<Collider2D>(); var walls = new List<Collider2D>();
+            foreach (var c in LiveColliders())
+                if (c.isTrigger) continue;
+                else if (ReferenceEquals(c.attachedRigidbody, body)) own.Add(c);
+                else if (c.attachedRigidbody == null) walls.Add(c);
+            int steps = Math.Max(1, (int)MathF.Ceiling(d.magnitude / 0.1f));
+            for (int i = 0; i < steps; i++)
+            {
+                body.Push(d / steps);
+                foreach (var o in own)
+                    foreach (var w in walls)
+                    {
+                        if (ignoredLayers[o.gameObject.layer & 31, w.gameObject.layer & 31] || ignoredPairs.Contains((o, w))) continue;
+                        float sep = Separation(o.GetShape(), w.GetShape(), out Vector2 n);
+                        if (sep < 0f) body.Push(n * sep);
+                    }
+            }
+        }
 
         internal static void Simulate(float dt)
         {

@@ -44,6 +44,21 @@ public class WeaponTests
     }
 
     [Fact]
+    public void DashesIntoTheRightWallLeaveThePlayerInsideTheMap()
+    {
+        Arena.Begin();
+        Arena.Pick(U.DashAttack);
+        Play.Find<EnemySpawner>().enabled = Play.Find<BatSpawner>().enabled = false;
+        Play.Player.transform.position = new Vector3(48.5f, 0f, 0f);
+        for (int i = 0; i < 5; i++)
+        {
+            Arena.AttackToward(Play.Player.transform.position.x + 5f, 0f);
+            Play.Seconds(1.5f);
+        }
+        Assert.InRange(Play.Player.transform.position.x, 48f, 49.5f);
+    }
+
+    [Fact]
     public void AreaDamagesEnemiesAllAroundThePlayerWithinRange()
     {
         Arena.Begin();
