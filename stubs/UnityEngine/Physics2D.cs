@@ -154,6 +154,8 @@ namespace UnityEngine
             return list;
         }
 
+        static bool Ignored(Collider2D a, Collider2D b) => ignoredLayers[a.gameObject.layer & 31, b.gameObject.layer & 31] || ignoredPairs.Contains((a, b));
+
         static bool Live(Component c) => !ReferenceEquals(c, null) && !c.destroyed && c.gameObject != null && c.gameObject.activeInHierarchy;
 
         // A MovePosition goes through the world in steps of at most 0.1, each pushed back out of the static
@@ -172,7 +174,7 @@ namespace UnityEngine
                 foreach (var o in own)
                     foreach (var w in walls)
                     {
-                        if (ignoredLayers[o.gameObject.layer & 31, w.gameObject.layer & 31] || ignoredPairs.Contains((o, w))) continue;
+                        if (Ignored(o, w)) continue;
                         float sep = Separation(o.GetShape(), w.GetShape(), out Vector2 n);
                         if (sep < 0f) body.Push(n * sep);
                     }
@@ -211,7 +213,7 @@ namespace UnityEngine
                     Rigidbody2D ra = rbs[i], rb = rbs[j];
                     if (ReferenceEquals(a.gameObject, b.gameObject) || ra != null && ReferenceEquals(ra, rb)) continue;
                     if (ra == null && rb == null) continue;
-                    if (ignoredLayers[a.gameObject.layer & 31, b.gameObject.layer & 31] || ignoredPairs.Contains((a, b))) continue;
+                    if (Ignored(a, b)) continue;
                     if (!Near(shapes[i], shapes[j])) continue;
                     if (a.isTrigger || b.isTrigger)
                     {
