@@ -43,12 +43,16 @@ public class Enemy : MonoBehaviour
     private float flashTimer = 0f;
     private const float flashDuration = 0.2f;
     
+    void Awake()
+    {
+        rb = GetComponent<Rigidbody2D>();
+    }
+
     void Start()
     {
         // Any inspector value of currentHealth is overwritten, so health set before Start (as the
         // boss spawner does) only survives if maxHealth matches.
         currentHealth = maxHealth;
-        rb = GetComponent<Rigidbody2D>();
         if (rb != null)
         {
             rb.constraints = RigidbodyConstraints2D.FreezeRotation;

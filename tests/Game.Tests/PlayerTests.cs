@@ -68,6 +68,19 @@ public class PlayerTests
     }
 
     [Fact]
+    public void AnEnemyKilledBeforeItsFirstFrameIsRemovedAndCounted()
+    {
+        Arena.Begin();
+        int kills = EnemyKillTracker.GetTotalKills();
+        var enemy = Arena.Enemy(5f, 0f);
+        enemy.currentHealth = enemy.maxHealth;
+        enemy.TakeDamage(100);
+        Play.Frames(1);
+        Assert.True(enemy == null);
+        Assert.Equal(kills + 1, EnemyKillTracker.GetTotalKills());
+    }
+
+    [Fact]
     public void ATouchingEnemyTakesTenHealthOnceASecondAndTheHealthBarShrinks()
     {
         Play.Start("GameScene");
