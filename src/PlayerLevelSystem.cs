@@ -204,10 +204,9 @@ public class PlayerLevelSystem : MonoBehaviour
     {
         if (!godModeApplied) return;
         
-        // Restore original experience gain multiplier
-        experienceGainMultiplier = originalExperienceGainMultiplier;
-        
         godModeApplied = false;
+        // Back to the scaled requirement; the gain multiplier, upgrades included, applies again.
+        CalculateRequiredExperience();
         Debug.Log("PlayerLevelSystem: God mode removed - Experience gain multiplier restored to " + experienceGainMultiplier);
     }
 } 

@@ -418,22 +418,7 @@ public class UpgradeSystem : MonoBehaviour
                 Transform playerTransform = player.transform;
                 // Compounds like the cooldown: at 0.1 the scale goes 1.0, 0.9, 0.81.
                 playerTransform.localScale *= (1f - playerSizeDecrease);
-                // Also scale colliders if they exist
-                CircleCollider2D circleCollider = player.GetComponent<CircleCollider2D>();
-                if (circleCollider != null)
-                {
-                    circleCollider.radius *= (1f - playerSizeDecrease);
-                }
-                CapsuleCollider2D capsuleCollider = player.GetComponent<CapsuleCollider2D>();
-                if (capsuleCollider != null)
-                {
-                    capsuleCollider.size *= (1f - playerSizeDecrease);
-                }
-                BoxCollider2D boxCollider = player.GetComponent<BoxCollider2D>();
-                if (boxCollider != null)
-                {
-                    boxCollider.size *= (1f - playerSizeDecrease);
-                }
+                // The colliders are in local space, so they shrink with the scale alone.
                 break;
 
             case UpgradeType.IncreaseDodgeChance:

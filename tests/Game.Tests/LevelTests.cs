@@ -62,9 +62,18 @@ public class LevelTests
         Assert.Equal(2f, attack.GetCurrentAttackType().GetRange(), 3);
         Assert.Equal(1.8f, attack.GetCurrentAttackType().GetCooldown(), 3);
         Assert.Equal(0.9f, player.transform.localScale.x, 3);
-        Assert.Equal(0.45f, player.GetComponent<CircleCollider2D>().radius, 3);
         Levels.GainExperience(10);
         Assert.Equal(11, Levels.GetExperience());
+    }
+
+    [Fact]
+    public void TheSmallerSizeCardShrinksTheHitboxAsMuchAsTheSprite()
+    {
+        Play.Start("GameScene");
+        Upgrades.ApplyUpgrade(UpgradeSystem.UpgradeType.DecreasePlayerSize);
+        Upgrades.ApplyUpgrade(UpgradeSystem.UpgradeType.DecreasePlayerSize);
+        Assert.Equal(0.405f, Play.Player.GetComponent<SpriteRenderer>().bounds.extents.x, 3);
+        Assert.Equal(0.405f, Play.Player.GetComponent<CircleCollider2D>().bounds.extents.x, 3);
     }
 
     [Fact]
