@@ -16,6 +16,10 @@ public class EnemyStatusEffects : MonoBehaviour
     /// and can overlap either.
     /// </summary>
     private Coroutine currentEffectCoroutine;
+    /// <summary>
+    /// The particle object of the running freeze or slow, destroyed when a new one cancels it.
+    /// </summary>
+    private GameObject currentEffectParticles;
     
     void Start()
     {
@@ -54,9 +58,10 @@ public class EnemyStatusEffects : MonoBehaviour
     {
         if (currentEffectCoroutine != null)
         {
-            // Stopping the coroutine skips its cleanup, so the earlier particle object, velocity
-            // and tint stay as they were.
+            // Stopping the coroutine skips its cleanup, so its particle object is destroyed here;
+            // the earlier velocity and tint stay as they were.
             StopCoroutine(currentEffectCoroutine);
+            Destroy(currentEffectParticles);
         }
         
         currentEffectCoroutine = StartCoroutine(FreezeEffect());
@@ -74,6 +79,7 @@ public class EnemyStatusEffects : MonoBehaviour
         if (currentEffectCoroutine != null)
         {
             StopCoroutine(currentEffectCoroutine);
+            Destroy(currentEffectParticles);
         }
         
         currentEffectCoroutine = StartCoroutine(SlowEffect(slowAmount));
@@ -101,6 +107,7 @@ public class EnemyStatusEffects : MonoBehaviour
             
             // Create ice particle effect
             GameObject iceEffect = CreateParticleEffect(Color.cyan, 0.3f, 20);
+            currentEffectParticles = iceEffect;
             if (iceEffect != null)
             {
                 iceEffect.transform.SetParent(transform);
@@ -190,6 +197,7 @@ public class EnemyStatusEffects : MonoBehaviour
         
         // Create slow effect particle
         GameObject slowEffect = CreateParticleEffect(Color.gray, 0.4f, 10);
+        currentEffectParticles = slowEffect;
         
         if (slowEffect != null)
         {

@@ -351,13 +351,12 @@ public class GameTimer : MonoBehaviour
     }
 
     /// <summary>
-    /// Any assigned custom font is forced every frame, even when useCustomFont is off, which
-    /// overrides ApplyFontSetting.
+    /// An assigned custom font is forced every frame while useCustomFont is on.
     /// </summary>
     void Update()
     {
-        // Apply custom font if assigned (update each frame to ensure it's applied)
-        if (customFont != null && timerText != null)
+        // Apply custom font if enabled and assigned (update each frame to ensure it's applied)
+        if (GameSettings.useCustomFont && customFont != null && timerText != null)
         {
             if (timerText.font != customFont)
             {
@@ -423,8 +422,8 @@ public class GameTimer : MonoBehaviour
     {
         if (difficultyBlocks == null || difficultyBlocks.Count == 0) return;
 
-        // Calculate how many blocks should be shown based on time
-        int blocksToShow = Mathf.FloorToInt(gameTime / difficultyIncreaseInterval);
+        // One block per difficulty level reached, so the bar stops when the level stops rising
+        int blocksToShow = currentDifficultyLevel;
         blocksToShow = Mathf.Clamp(blocksToShow, 0, maxDifficultyLevel);
 
         // Update visibility of blocks
@@ -482,10 +481,12 @@ public class GameTimer : MonoBehaviour
     /// </summary>
     public void ResetTimer()
     {
-        // currentDifficultyLevel and the stop flag are kept, so after a reset difficulty stays at
-        // its level and the spawner goes back to its starting values.
+        // The level and the stop flag go back to the start with the spawner's values, so
+        // difficulty rises again from zero.
         gameTime = 0f;
         lastDifficultyIncrease = 0f;
+        currentDifficultyLevel = 0;
+        difficultyIncreaseStopped = false;
         
         // Reset spawn settings
         if (enemySpawner != null)

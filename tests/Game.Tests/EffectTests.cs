@@ -110,6 +110,18 @@ public class EffectTests
     }
 
     [Fact]
+    public void ASlowOverAFreezeLeavesNoParticlesOnceItEnds()
+    {
+        Arena.Begin();
+        var effects = Arena.Enemy(4f, 0f, speed: 2f).gameObject.AddComponent<EnemyStatusEffects>();
+        effects.Initialize();
+        effects.ApplyFreeze();
+        effects.ApplySlow(0.5f);
+        Play.Seconds(4.5f);
+        Assert.Empty(effects.GetComponentsInChildren<ParticleSystem>());
+    }
+
+    [Fact]
     public void ChainLightningJumpsToAnotherEnemyNearby()
     {
         Arena.Begin();

@@ -172,4 +172,17 @@ public class ProgressionTests
         Assert.Equal(10, timer.GetDifficultyLevel());
         Assert.Equal(10, timer.difficultyBlocks.Count(b => b.enabled));
     }
+
+    [Fact]
+    public void ResetTimerAfterDifficultyWasStoppedRaisesItAgainFromLevelZero()
+    {
+        var timer = StartGame(1f);
+        Play.Find<BossSpawner>().requiredDifficultyLevel = 99;
+        Play.Seconds(2.1f);
+        timer.StopDifficultyIncrease();
+        timer.ResetTimer();
+        Assert.Equal(0, timer.GetDifficultyLevel());
+        Play.Seconds(1.1f);
+        Assert.Equal(1, timer.GetDifficultyLevel());
+    }
 }
