@@ -502,6 +502,9 @@ public class BossAI : MonoBehaviour
         // collider radius.
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, size, size), new Vector2(0.5f, 0.5f), 100f);
         sr.sprite = sprite;
+        // Made for this one shot, so released with the projectile 5 seconds after it is fired.
+        Destroy(sprite, 5f);
+        Destroy(texture, 5f);
     }
     
     void OnCollisionStay2D(Collision2D collision)

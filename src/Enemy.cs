@@ -42,10 +42,23 @@ public class Enemy : MonoBehaviour
     private Color originalColor;
     private float flashTimer = 0f;
     private const float flashDuration = 0.2f;
+    /// <summary>
+    /// The green circle made for this enemy alone when it has no sprite; released with it.
+    /// </summary>
+    private Sprite circleSprite;
     
     void Awake()
     {
         rb = GetComponent<Rigidbody2D>();
+    }
+
+    void OnDestroy()
+    {
+        if (circleSprite != null)
+        {
+            Destroy(circleSprite.texture);
+            Destroy(circleSprite);
+        }
     }
 
     void Start()
@@ -218,7 +231,7 @@ public class Enemy : MonoBehaviour
         texture.SetPixels(pixels);
         texture.Apply();
 
-        Sprite circleSprite = Sprite.Create(texture, new Rect(0, 0, size, size), new Vector2(0.5f, 0.5f), 100f);
+        circleSprite = Sprite.Create(texture, new Rect(0, 0, size, size), new Vector2(0.5f, 0.5f), 100f);
         spriteRenderer.sprite = circleSprite;
         spriteRenderer.color = Color.green;
     }

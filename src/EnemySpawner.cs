@@ -381,9 +381,8 @@ public class EnemySpawner : MonoBehaviour
         // Apply size (must do before color to avoid being overwritten)
         if (sizeMultiplier != 1f)
         {
-            // Sets the scale outright rather than multiplying, so any non-unit scale on the prefab
-            // is replaced.
-            enemy.transform.localScale = Vector3.one * sizeMultiplier;
+            // Multiplies the prefab's own scale, so a non-unit scale on the prefab is enlarged too.
+            enemy.transform.localScale *= sizeMultiplier;
             // The collider is in local space, so it grows with the scale alone.
         }
         

@@ -102,12 +102,11 @@ public class MapBounds : MonoBehaviour
         float halfWidth = mapWidth / 2f;
         float halfHeight = mapHeight / 2f;
 
-        // Corners are in world space at the origin, so the drawn rectangle ignores this object's
-        // position.
-        Vector3 topLeft = new Vector3(-halfWidth, halfHeight, 0);
-        Vector3 topRight = new Vector3(halfWidth, halfHeight, 0);
-        Vector3 bottomLeft = new Vector3(-halfWidth, -halfHeight, 0);
-        Vector3 bottomRight = new Vector3(halfWidth, -halfHeight, 0);
+        // Corners are around this object's position, where the walls are placed.
+        Vector3 topLeft = transform.position + new Vector3(-halfWidth, halfHeight, 0);
+        Vector3 topRight = transform.position + new Vector3(halfWidth, halfHeight, 0);
+        Vector3 bottomLeft = transform.position + new Vector3(-halfWidth, -halfHeight, 0);
+        Vector3 bottomRight = transform.position + new Vector3(halfWidth, -halfHeight, 0);
 
         // Draw rectangle
         Gizmos.DrawLine(topLeft, topRight);
