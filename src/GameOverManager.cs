@@ -264,6 +264,7 @@ public class GameOverManager : MonoBehaviour
             
             gameOverText = textObj.AddComponent<Text>();
             gameOverText.text = "YOU DIED";
+            gameOverText.font = Resources.GetBuiltinResource<Font>("LegacyRuntime.ttf");
             gameOverText.fontSize = 72;
             gameOverText.color = Color.white;
             gameOverText.alignment = TextAnchor.MiddleCenter;
@@ -307,6 +308,7 @@ public class GameOverManager : MonoBehaviour
             buttonTextObj.transform.SetParent(buttonObj.transform, false);
             Text buttonText = buttonTextObj.AddComponent<Text>();
             buttonText.text = "Main Menu";
+            buttonText.font = Resources.GetBuiltinResource<Font>("LegacyRuntime.ttf");
             buttonText.fontSize = 24;
             buttonText.color = Color.white;
             buttonText.alignment = TextAnchor.MiddleCenter;
@@ -342,6 +344,7 @@ public class GameOverManager : MonoBehaviour
             buttonTextObj.transform.SetParent(buttonObj.transform, false);
             Text buttonText = buttonTextObj.AddComponent<Text>();
             buttonText.text = "Restart";
+            buttonText.font = Resources.GetBuiltinResource<Font>("LegacyRuntime.ttf");
             buttonText.fontSize = 24;
             buttonText.color = Color.white;
             buttonText.alignment = TextAnchor.MiddleCenter;

@@ -171,9 +171,9 @@ public class HealthBar : MonoBehaviour
                 blockRect.anchorMin = new Vector2(0f, 0f);
                 blockRect.anchorMax = new Vector2(0f, 1f);
                 blockRect.pivot = new Vector2(0f, 0.5f);
-                // Block i starts at 5 + i * 20, so block 9 ends at 5 + 180 + 18 = 203, one unit
-                // short of the 10-unit padding total.
-                blockRect.anchoredPosition = new Vector2(5f + (i * (blockWidth + spacing)), 0f);
+                // Block i starts at 5 + i * 19, so block 9 ends at 5 + 171 + 18 = 194, its gap and
+                // the 5-unit padding filling the rest of the 200.
+                blockRect.anchoredPosition = new Vector2(5f + (i * blockWidth), 0f);
                 // Anchors stretch vertically, so -4 makes each block 4 shorter than the background
                 // (2 each edge).
                 blockRect.sizeDelta = new Vector2(blockWidth - spacing, -4f);

@@ -308,7 +308,7 @@ public class PlayButtonHandler : MonoBehaviour
             if (img != null && img.gameObject != null)
             {
                 // Check if this image is part of a settings UI
-                if (img.name.Contains("Settings") || img.transform.root.name.Contains("Settings"))
+                if (img.transform.root.name.Contains("Settings"))
                 {
                     Debug.Log($"PlayButtonHandler: Found settings-related image {img.name} - disabling parent");
                     img.transform.root.gameObject.SetActive(false);
@@ -569,8 +569,10 @@ public class PlayButtonHandler : MonoBehaviour
         // Load scene immediately with settings, without the fade animation
         Debug.Log("PlayButtonHandler: Loading scene directly with settings");
         
-        // Apply settings through the scene load coroutine
-        StartCoroutine(LoadSceneWithSettingsFallback());
+        // Apply settings through the scene load coroutine, run on the ScreenFader when there is
+        // one: it survives the load, which destroys this menu object and its coroutines.
+        ScreenFader fader = ScreenFader.GetInstance();
+        (fader != null ? (MonoBehaviour)fader : this).StartCoroutine(LoadSceneWithSettingsFallback());
     }
     
     public void OnSettingsButtonClicked()

@@ -381,15 +381,15 @@ public class SettingsManager : MonoBehaviour
                 backButton = CreateButton("BACK", "BACK", new Vector2(-550f, -400f), canvas.transform, buttonFontSize);
                 backButton.GetComponent<RectTransform>().sizeDelta = new Vector2(150f, 50f);
             }
-            
-            if (backButton != null)
-            {
-                // Remove any existing listeners
-                backButton.onClick.RemoveAllListeners();
-                backButton.onClick.AddListener(GoBackToMainMenu);
-                // Ensure button is on top
-                backButton.transform.SetAsLastSibling();
-            }
+        }
+        
+        if (backButton != null)
+        {
+            // Remove any existing listeners
+            backButton.onClick.RemoveAllListeners();
+            backButton.onClick.AddListener(GoBackToMainMenu);
+            // Ensure button is on top
+            backButton.transform.SetAsLastSibling();
         }
     }
     

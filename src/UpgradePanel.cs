@@ -172,9 +172,10 @@ public class UpgradePanel : MonoBehaviour
             return;
         }
         
-        // Remove any layout components for manual positioning
+        // Remove any layout components for manual positioning; prefab buttons are not positioned
+        // here, so they keep the container's layout
         RectTransform containerRect = buttonContainer.GetComponent<RectTransform>();
-        if (containerRect != null)
+        if (containerRect != null && upgradeButtonPrefab == null)
         {
             // Remove vertical layout if it exists
             VerticalLayoutGroup layoutGroup = buttonContainer.GetComponent<VerticalLayoutGroup>();

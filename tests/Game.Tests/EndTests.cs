@@ -1,6 +1,7 @@
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class EndTests
@@ -72,6 +73,16 @@ public class EndTests
         Play.Do("press MainMenuButton");
         Play.Frames(1);
         Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+    }
+
+    [Fact]
+    public void TheBuiltDeathBannerAndButtonLabelsHaveAFont()
+    {
+        Play.Start("GameScene");
+        Die();
+        var font = Resources.GetBuiltinResource<Font>("LegacyRuntime.ttf");
+        foreach (var name in new[] { "GameOverText", "MainMenuButton", "RestartButton" })
+            Assert.Equal(font, GameObject.Find(name).GetComponentInChildren<Text>().font);
     }
 
     [Fact]

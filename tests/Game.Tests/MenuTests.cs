@@ -1,6 +1,7 @@
 using TMPro;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 using Xunit;
 
 public class MenuTests
@@ -13,10 +14,36 @@ public class MenuTests
     {
         Play.Start("MainMenu");
         GameSettings.difficultyIncreaseInterval = 45f;
-        Play.Do("press PLAY");
-        Play.Seconds(3f);
+        string log = Play.Log(() => { Play.Do("press PLAY"); Play.Seconds(3f); });
         Assert.Equal("GameScene", SceneManager.GetActiveScene().name);
         Assert.Equal(45f, Play.Find<GameTimer>().difficultyIncreaseInterval);
+        Assert.Contains("PlayButtonHandler: Fallback complete", log);
+    }
+
+    [Fact]
+    public void AMenuButtonNamedSettingsLeavesTheMenuStandingAndOpensSettings()
+    {
+        GameSettings.ResetToDefaults(); Scenes.Register(); Engine.Boot("MainMenu");
+        GameObject.Find("SETTINGS").name = "SettingsButton";
+        Engine.Step();
+        Assert.NotNull(GameObject.Find("MenuCanvas"));
+        Play.Do("press SettingsButton");
+        Play.Seconds(1f);
+        Assert.Equal("Settings", Scene);
+    }
+
+    [Fact]
+    public void UpgradeCardsFromAPrefabKeepTheContainersLayout()
+    {
+        Play.Start("GameScene");
+        var panel = Play.Find<UpgradePanel>();
+        panel.upgradeButtonPrefab = Engine.CreateAsset("Card");
+        panel.upgradeButtonPrefab.AddComponent<Button>();
+        panel.buttonContainer.gameObject.AddComponent<VerticalLayoutGroup>();
+        panel.ShowUpgradeOptions();
+        Play.Frames(1);
+        Assert.Equal(3, panel.buttonContainer.childCount);
+        Assert.True(panel.buttonContainer.GetComponent<VerticalLayoutGroup>() != null);
     }
 
     [Fact]

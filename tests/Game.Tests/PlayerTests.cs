@@ -116,6 +116,14 @@ public class PlayerTests
     }
 
     [Fact]
+    public void TheLastHealthBlockEndsInsideTheBarsPadding()
+    {
+        Play.Start("GameScene");
+        var last = GameObject.Find("HealthBlock_9").GetComponent<RectTransform>();
+        Assert.Equal(194f, last.anchoredPosition.x + last.sizeDelta.x, 3);
+    }
+
+    [Fact]
     public void GodModeIgnoresDamageAndLevelsUpOnOneXp()
     {
         Play.Start("GameScene");

@@ -74,6 +74,20 @@ public class SettingsTests
         _ => GameSettings.showUpgradeList,
     };
 
+    [Fact]
+    public void ABackButtonAssignedInTheInspectorReturnsToTheMainMenu()
+    {
+        GameSettings.ResetToDefaults(); Scenes.Register(); Engine.Boot("Settings");
+        var back = new GameObject("AssignedBack");
+        back.transform.SetParent(GameObject.Find("SettingsCanvas").transform, false);
+        back.AddComponent<Image>().rectTransform.anchoredPosition = new Vector2(-550f, -400f);
+        Play.Find<SettingsManager>().backButton = back.AddComponent<Button>();
+        Engine.Step();
+        Play.Do("press AssignedBack");
+        Play.Frames(2);
+        Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+    }
+
     [Theory]
     [InlineData("press BACK")]
     [InlineData("tap Escape")]
