@@ -129,7 +129,7 @@ public class BossHealthBar : MonoBehaviour
             blockRect.pivot = new Vector2(0f, 0.5f);
             
             // Position from left, accounting for gaps and padding
-            float xPos = 5f + i * (blockWidth + gap);
+            float xPos = 5f + i * blockWidth;
             blockRect.anchoredPosition = new Vector2(xPos, 0f);
             // Stretched vertically by the anchors; -4 height makes each block 4 shorter than the
             // bar.

@@ -613,6 +613,12 @@ public class GameWinManager : MonoBehaviour
         
         // Resume game
         Time.timeScale = 1f;
+        // Resume the background music that ShowGameWin paused
+        BackgroundMusicManager musicManager = BackgroundMusicManager.GetInstance();
+        if (musicManager != null)
+        {
+            musicManager.PlayMusic();
+        }
         // Clearing the flag lets a later call to ShowGameWin run full setup again. bossFightActive
         // stays false, so Update will not trigger it by itself.
         isGameWin = false;

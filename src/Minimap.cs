@@ -252,9 +252,12 @@ public class Minimap : MonoBehaviour
         // Update positions for all enemies
         for (int i = 0; i < enemies.Length; i++)
         {
-            // A null or dead enemy keeps its slot. Its dot is neither moved nor hidden this frame.
+            // A null or dead enemy keeps its slot. Its dot is hidden and not moved this frame.
             if (enemies[i] == null || enemies[i].IsDead())
+            {
+                if (enemyDots[i] != null) enemyDots[i].gameObject.SetActive(false);
                 continue;
+            }
             
             // Convert world position to minimap position
             Vector2 worldPos = new Vector2(enemies[i].transform.position.x, enemies[i].transform.position.y);

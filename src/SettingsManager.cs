@@ -965,8 +965,9 @@ public class SettingsManager : MonoBehaviour
         // Loads build index 0, so the main menu must stay first in the build scene list.
         UnityEngine.SceneManagement.SceneManager.LoadScene(0);
         
-        // After scene loads, ensure main menu buttons work
-        StartCoroutine(EnsureMainMenuButtonsWork());
+        // After scene loads, ensure main menu buttons work; run on the ScreenFader when there is
+        // one, as the load destroys this object and its coroutines
+        (screenFader != null ? (MonoBehaviour)screenFader : this).StartCoroutine(EnsureMainMenuButtonsWork());
     }
     
     /// <summary>

@@ -54,9 +54,9 @@ public class VictoryManager : MonoBehaviour
         Time.timeScale = 0f;
 
         // Setup UI if needed
-        canvas = GetComponentInParent<Canvas>();
-        // Only a Canvas on this object or one of its parents is used. Otherwise a new overlay
-        // canvas is created.
+        if (canvas == null) canvas = GetComponentInParent<Canvas>();
+        // A canvas from an earlier call is kept. Else only a Canvas on this object or one of its
+        // parents is used, and failing that a new overlay canvas is created.
         if (canvas == null)
         {
             // Create a canvas if none exists
