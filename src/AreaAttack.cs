@@ -127,6 +127,8 @@ public class AreaAttack : IAttackType
         }
         
         Object.Destroy(effect);
+        Object.Destroy(sr.sprite.texture);
+        Object.Destroy(sr.sprite);
     }
 
     private void DealAreaDamage(Vector3 attackPosition, PlayerAttack attackComponent)
@@ -273,8 +275,9 @@ public class AreaAttack : IAttackType
     {
         GameObject lightning = new GameObject("Lightning");
         LineRenderer lr = lightning.AddComponent<LineRenderer>();
-        // A new material is created for every bolt and is not destroyed with the GameObject.
-        lr.material = new Material(Shader.Find("Sprites/Default"));
+        // A new material is created for every bolt and is destroyed with the GameObject.
+        Material material = new Material(Shader.Find("Sprites/Default"));
+        lr.material = material;
         Color lightningColor = new Color(1f, 1f, 0.5f, 1f); // Yellow lightning
         lr.startColor = lightningColor;
         lr.endColor = lightningColor;
@@ -288,6 +291,7 @@ public class AreaAttack : IAttackType
         
         // The bolt is static and is removed after 0.2 s with no fade.
         Object.Destroy(lightning, 0.2f);
+        Object.Destroy(material, 0.2f);
     }
     
     private void ApplyRainbowEffect(Enemy enemy, PlayerAttack attackComponent)

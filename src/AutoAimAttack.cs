@@ -13,6 +13,8 @@ public class AutoAimAttack : IAttackType
     private GameObject projectilePrefab;
     private float projectileSpeed = 10f;
     private List<UpgradeSystem.UpgradeType> specialEffects = new List<UpgradeSystem.UpgradeType>();
+    // The sprites made for the shot being fired, handed to its Projectile to destroy with it.
+    private List<Sprite> shotSprites = new List<Sprite>();
 
     public AutoAimAttack(int damage, float range, float cooldown, GameObject projectilePrefab = null)
     {
@@ -157,6 +159,8 @@ public class AutoAimAttack : IAttackType
         // Passes the current list reference. A later ApplySpecialEffects swaps in a new list, so
         // this projectile keeps the set it had when fired.
         proj.Initialize(damage, direction, projectileSpeed, range, specialEffects);
+        proj.madeSprites.AddRange(shotSprites);
+        shotSprites.Clear();
     }
     
     private void CreateGlowEffect(GameObject parent)
@@ -207,6 +211,7 @@ public class AutoAimAttack : IAttackType
         
         Sprite glowSprite = Sprite.Create(glowTexture, new Rect(0, 0, circleSize, circleSize), new Vector2(0.5f, 0.5f), 100);
         glowSr.sprite = glowSprite;
+        shotSprites.Add(glowSprite);
     }
     
     private void CreateTrailEffect(GameObject parent, Vector2 direction)
@@ -254,6 +259,7 @@ public class AutoAimAttack : IAttackType
         
         Sprite trailSprite = Sprite.Create(trailTexture, new Rect(0, 0, circleSize, circleSize), new Vector2(0.5f, 0.5f), 100);
         trailSr.sprite = trailSprite;
+        shotSprites.Add(trailSprite);
     }
 
     private void CreateProjectileSprite(SpriteRenderer sr)
@@ -293,6 +299,7 @@ public class AutoAimAttack : IAttackType
         
         Sprite sprite = Sprite.Create(texture, new Rect(0, 0, circleSize, circleSize), new Vector2(0.5f, 0.5f), 100);
         sr.sprite = sprite;
+        shotSprites.Add(sprite);
     }
 
     public int GetDamage() => damage;

@@ -87,6 +87,8 @@ public class BeamAttack : IAttackType
         }
         
         Object.Destroy(beam);
+        Object.Destroy(sr.sprite.texture);
+        Object.Destroy(sr.sprite);
     }
 
     private void CreateBeamSprite(SpriteRenderer sr)
@@ -261,8 +263,9 @@ public class BeamAttack : IAttackType
     {
         GameObject lightning = new GameObject("Lightning");
         LineRenderer lr = lightning.AddComponent<LineRenderer>();
-        // A new material is created per bolt and is not destroyed when the object is.
-        lr.material = new Material(Shader.Find("Sprites/Default"));
+        // A new material is created per bolt and is destroyed when the object is.
+        Material material = new Material(Shader.Find("Sprites/Default"));
+        lr.material = material;
         Color lightningColor = new Color(1f, 1f, 0.5f, 1f); // Yellow lightning
         lr.startColor = lightningColor;
         lr.endColor = lightningColor;
@@ -275,6 +278,7 @@ public class BeamAttack : IAttackType
         lr.SetPosition(1, end);
         
         Object.Destroy(lightning, 0.2f);
+        Object.Destroy(material, 0.2f);
     }
     
     private void ApplyRainbowEffect(Enemy enemy, PlayerAttack attackComponent)

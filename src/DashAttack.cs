@@ -270,8 +270,9 @@ public class DashAttack : IAttackType
     {
         GameObject lightningObj = new GameObject("Lightning");
         LineRenderer lr = lightningObj.AddComponent<LineRenderer>();
-        // Each bolt creates a new Material instance.
-        lr.material = new Material(Shader.Find("Sprites/Default"));
+        // Each bolt creates a new Material instance, destroyed with the bolt.
+        Material material = new Material(Shader.Find("Sprites/Default"));
+        lr.material = material;
         Color lightningColor = new Color(1f, 1f, 0.5f, 1f);
         lr.startColor = lightningColor;
         lr.endColor = lightningColor;
@@ -284,6 +285,7 @@ public class DashAttack : IAttackType
         lr.SetPosition(1, end);
         
         Object.Destroy(lightningObj, 0.2f);
+        Object.Destroy(material, 0.2f);
     }
 
     public int GetDamage()

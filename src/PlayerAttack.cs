@@ -595,6 +595,8 @@ public class PlayerAttack : MonoBehaviour
         
         // Projectile will destroy itself after range or time
         Destroy(projectile, 1f);
+        Destroy(sr.sprite.texture, 1f);
+        Destroy(sr.sprite, 1f);
     }
 
     /// <summary>

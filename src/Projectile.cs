@@ -15,6 +15,8 @@ public class Projectile : MonoBehaviour
 
     private Vector3 startPosition;
     private HashSet<Enemy> hitEnemies = new HashSet<Enemy>();
+    // Sprites made for this shot alone; they and their textures are destroyed with it.
+    public List<Sprite> madeSprites = new List<Sprite>();
 
     public void Initialize(int damage, Vector2 direction, float speed, float maxDistance, List<UpgradeSystem.UpgradeType> effects)
     {
@@ -45,6 +47,15 @@ public class Projectile : MonoBehaviour
         if (distanceTraveled >= maxDistance)
         {
             Destroy(gameObject);
+        }
+    }
+
+    void OnDestroy()
+    {
+        foreach (Sprite sprite in madeSprites)
+        {
+            Destroy(sprite.texture);
+            Destroy(sprite);
         }
     }
 
@@ -202,7 +213,8 @@ public class Projectile : MonoBehaviour
     {
         GameObject lightningObj = new GameObject("Lightning");
         LineRenderer lr = lightningObj.AddComponent<LineRenderer>();
-        lr.material = new Material(Shader.Find("Sprites/Default"));
+        Material material = new Material(Shader.Find("Sprites/Default"));
+        lr.material = material;
         Color lightningColor = new Color(1f, 1f, 0.5f, 1f);
         lr.startColor = lightningColor;
         lr.endColor = lightningColor;
@@ -215,6 +227,7 @@ public class Projectile : MonoBehaviour
         lr.SetPosition(1, end);
         
         Destroy(lightningObj, 0.2f);
+        Destroy(material, 0.2f);
     }
     
     private void ApplyRainbowEffect(Enemy enemy)

@@ -377,7 +377,8 @@ public class PunchAttack : IAttackType
     {
         GameObject lightningObj = new GameObject("Lightning");
         LineRenderer lr = lightningObj.AddComponent<LineRenderer>();
-        lr.material = new Material(Shader.Find("Sprites/Default"));
+        Material material = new Material(Shader.Find("Sprites/Default"));
+        lr.material = material;
         Color lightningColor = new Color(1f, 1f, 0.5f, 1f);
         lr.startColor = lightningColor;
         lr.endColor = lightningColor;
@@ -390,5 +391,6 @@ public class PunchAttack : IAttackType
         lr.SetPosition(1, end);
         
         Object.Destroy(lightningObj, 0.2f);
+        Object.Destroy(material, 0.2f);
     }
 }

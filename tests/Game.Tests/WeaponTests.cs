@@ -117,4 +117,27 @@ public class WeaponTests
         Assert.Equal(1.26f, Arena.Attack.cooldown, 4);
         Assert.Equal(1.26f, Arena.Attack.GetCurrentAttackType().GetCooldown(), 4);
     }
+
+    // The effect's texture and sprite (a projectile's core, glow and trail) and each chain lightning
+    // bolt's material are made for it alone, so they must go when it does.
+    [Theory]
+    [InlineData(U.AreaAttack, 3)]
+    [InlineData(U.BeamAttack, 4)]
+    [InlineData(U.AutoAimAttack, 6)]
+    public void EffectTexturesSpritesAndBoltMaterialsAreDestroyedWithTheEffect(U weapon, int count)
+    {
+        Arena.Begin();
+        Arena.Enemy(1.2f, 0f);
+        Arena.Enemy(2.5f, 0f);
+        Arena.Pick(U.ChainLightning);
+        Arena.Pick(weapon);
+        Arena.AttackToward(5f, 0f);
+        var made = Object.FindObjectsByType<SpriteRenderer>(FindObjectsSortMode.None)
+            .Where(r => r.GetComponentInParent<Enemy>() == null && r.name != "player")
+            .SelectMany(r => new Object[] { r.sprite, r.sprite.texture })
+            .Concat(Object.FindObjectsByType<LineRenderer>(FindObjectsSortMode.None).Select(l => l.material)).ToList();
+        Assert.Equal(count, made.Count);
+        Play.Seconds(0.5f);
+        Assert.All(made, o => Assert.True(o == null));
+    }
 }
