@@ -60,9 +60,8 @@ public class AreaAttack : IAttackType
         CreateAreaSprite(spriteRenderer);
         
         areaEffect.transform.position = position;
-        // The generated sprite is 64 px at 100 pixels per unit, so 0.64 units across at scale 1. A
-        // scale of range * 2 draws a disc of about 1.28 * range units, which is smaller than the
-        // true 2 * range damage diameter.
+        // The generated disc is one unit across at scale 1, so a scale of range * 2 draws the true
+        // 2 * range damage diameter.
         areaEffect.transform.localScale = Vector3.one * range * 2f;
         
         attackComponent.StartCoroutine(AnimateAreaEffect(areaEffect));
@@ -99,7 +98,8 @@ public class AreaAttack : IAttackType
         
         // A new texture and sprite are built on every spawn, so each attack allocates a 64x64
         // texture.
-        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, circleSize, circleSize), new Vector2(0.5f, 0.5f), 100);
+        // Pixels per unit equal to the disc diameter make the disc exactly one unit across.
+        Sprite sprite = Sprite.Create(texture, new Rect(0, 0, circleSize, circleSize), new Vector2(0.5f, 0.5f), radius * 2f);
         sr.sprite = sprite;
     }
 

@@ -58,9 +58,9 @@ public class BeamAttack : IAttackType
         
         // Position and rotate beam
         float beamLength = range * 3f;
-        // The sprite is 0.64 x 0.08 units at scale 1, so the drawn beam is 0.64 * beamLength long
-        // and 0.16 * beamWidth thick, far thinner than the 3 * beamWidth damage band.
-        beam.transform.localScale = new Vector3(beamLength, beamWidth * 2f, 1f);
+        // The sprite is 0.64 x 0.08 units at scale 1; it is stretched to beamLength, and drawn
+        // 0.16 * beamWidth thick, far thinner than the 3 * beamWidth damage band.
+        beam.transform.localScale = new Vector3(beamLength / spriteRenderer.sprite.bounds.size.x, beamWidth * 2f, 1f);
         
         float angle = Mathf.Atan2(direction.y, direction.x) * Mathf.Rad2Deg;
         beam.transform.rotation = Quaternion.AngleAxis(angle, Vector3.forward);

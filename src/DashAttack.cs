@@ -16,6 +16,8 @@ public class DashAttack : IAttackType
     /// dashDuration).
     /// </summary>
     private float dashDuration = 0.3f;
+    // Counts the dashes begun, so that only the latest one hands control back to the controller.
+    private int dashesBegun = 0;
 
     //upgrade State
     private List<UpgradeSystem.UpgradeType> specialEffects = new List<UpgradeSystem.UpgradeType>();
@@ -70,10 +72,12 @@ public class DashAttack : IAttackType
         CreateSmokeEffect(startPosition);
 
         // Disable Player2DController during dash to prevent it from overriding velocity
+        int dash = ++dashesBegun;
         if (controller != null)
         {
-            // The controller is turned back on only after the loop completes. If the coroutine is
-            // stopped early, it stays disabled.
+            // The controller is turned back on only after the loop of the latest dash completes, so
+            // a double hit's second dash keeps it off. If the coroutine is stopped early, it stays
+            // disabled.
             controller.enabled = false;
         }
 
@@ -105,8 +109,8 @@ public class DashAttack : IAttackType
         // Create smoke effect at end
         CreateSmokeEffect(targetPosition);
 
-        // Re-enable Player2DController after dash
-        if (controller != null)
+        // Re-enable Player2DController after dash, unless a later dash is still under way
+        if (controller != null && dash == dashesBegun)
         {
             controller.enabled = true;
         }

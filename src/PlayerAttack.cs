@@ -299,7 +299,7 @@ public class PlayerAttack : MonoBehaviour
                 break;
             default:
                 currentAttackType = new PunchAttack(preservedDamage, preservedRange, preservedCooldown, punchEffectPrefab, punchEffectSize);
-                currentWeaponType = UpgradeSystem.UpgradeType.AutoAimAttack;
+                currentWeaponType = UpgradeSystem.UpgradeType.PunchAttack;
                 break;
         }
 
@@ -417,7 +417,7 @@ public class PlayerAttack : MonoBehaviour
     /// <summary>
     /// Create a simple sprite-based effect (no emojis) as fallback - yellow punch
     /// </summary>
-    void CreateEffectSprite(SpriteRenderer sr)
+    public void CreateEffectSprite(SpriteRenderer sr)
     {
         // Create a simple circle sprite texture
         int size = 32;

@@ -60,6 +60,7 @@ public class PunchAttack : IAttackType
             SpriteRenderer sr = effect.AddComponent<SpriteRenderer>();
             sr.color = Color.yellow;
             sr.sortingOrder = 10;
+            attackComponent.CreateEffectSprite(sr);
         }
 
         // Overrides any scale set on the prefab.
@@ -93,6 +94,12 @@ public class PunchAttack : IAttackType
         
         // Destroy effect
         Object.Destroy(effect);
+        if (punchEffectPrefab == null)
+        {
+            // The fallback's texture and sprite were made for this effect alone.
+            Object.Destroy(effect.GetComponent<SpriteRenderer>().sprite.texture);
+            Object.Destroy(effect.GetComponent<SpriteRenderer>().sprite);
+        }
     }
 
     private void DealDamage(Vector3 attackPosition, Vector2 attackDirection, PlayerAttack attackComponent)
