@@ -32,14 +32,10 @@ public class PlayerLevelSystem : MonoBehaviour
     
     private int experienceRequiredForNextLevel;
     private bool levelingEnabled = true;
-    private float originalExperienceGainMultiplier;
     private bool godModeApplied = false;
     
     private void Start()
     {
-        // Store the original experience gain multiplier
-        originalExperienceGainMultiplier = experienceGainMultiplier;
-        
         // Initialize level and experience
         if (currentLevel < 0) currentLevel = 0;
         // Negative Inspector values are clamped before the first requirement is calculated.

@@ -97,8 +97,9 @@ public class PunchAttack : IAttackType
         if (punchEffectPrefab == null)
         {
             // The fallback's texture and sprite were made for this effect alone.
-            Object.Destroy(effect.GetComponent<SpriteRenderer>().sprite.texture);
-            Object.Destroy(effect.GetComponent<SpriteRenderer>().sprite);
+            Sprite sprite = effect.GetComponent<SpriteRenderer>().sprite;
+            Object.Destroy(sprite.texture);
+            Object.Destroy(sprite);
         }
     }
 
