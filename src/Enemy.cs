@@ -284,8 +284,8 @@ public class Enemy : MonoBehaviour
         isDead = true;
         rb.linearVelocity = Vector2.zero;
 
-        BossEnemy isBoss = GetComponent<BossEnemy>();
-        if (isBoss == null)
+        BossEnemy bossEnemy = GetComponent<BossEnemy>();
+        if (bossEnemy == null)
         {
             PlayerLevelSystem playerLevel = FindAnyObjectByType<PlayerLevelSystem>();
             if (playerLevel != null)

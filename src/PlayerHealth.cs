@@ -41,9 +41,9 @@ public class PlayerHealth : MonoBehaviour
     private float healthRegenRate = 0f;
     private float armorReduction = 0f;
     /// <summary>
-    /// Despite the name, this holds the time accumulated toward the next regeneration tick.
+    /// The time accumulated toward the next regeneration tick.
     /// </summary>
-    private float lastRegenTime = 0f;
+    private float regenTimer = 0f;
 
     private const float greenFlashDuration = 0.3f;
 
@@ -139,14 +139,14 @@ public class PlayerHealth : MonoBehaviour
         // Update health regeneration
         if (healthRegenRate > 0f && currentHealth < maxHealth && !isDead)
         {
-            lastRegenTime += Time.deltaTime;
+            regenTimer += Time.deltaTime;
             // Heals each whole HP as soon as the time accumulated at this rate has earned it, so
             // 0.5 HP/s heals 1 every 2 seconds; the time not yet turned into health is kept.
-            int regenAmount = Mathf.FloorToInt(lastRegenTime * healthRegenRate);
+            int regenAmount = Mathf.FloorToInt(regenTimer * healthRegenRate);
             if (regenAmount > 0)
             {
                 Heal(regenAmount);
-                lastRegenTime -= regenAmount / healthRegenRate;
+                regenTimer -= regenAmount / healthRegenRate;
             }
         }
         

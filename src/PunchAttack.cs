@@ -118,16 +118,15 @@ public class PunchAttack : IAttackType
             {
                 // Use enemy center position for direction check (better accuracy)
                 Vector3 enemyCenter = col.bounds.center;
-                // This vector points from the attack position to the enemy, despite its name.
-                Vector3 enemyToPlayer = enemyCenter - attackPosition;
-                float distance = enemyToPlayer.magnitude;
+                Vector3 attackToEnemy = enemyCenter - attackPosition;
+                float distance = attackToEnemy.magnitude;
                 
                 // Only hit enemies within range
                 if (distance > range)
                     continue;
                 
                 // Check if enemy is in attack direction
-                Vector2 enemyDirection = enemyToPlayer.normalized;
+                Vector2 enemyDirection = attackToEnemy.normalized;
                 
                 // If enemy is very close (within 0.01 units), always hit regardless of direction
                 if (distance < 0.01f)

@@ -215,10 +215,10 @@ public class SettingsManager : MonoBehaviour
         panelRect.anchoredPosition = Vector2.zero;
         
         // Calculate positions for UI elements with proper spacing
-        float panelCenterY = 300f; // Positive since UI elements are at screen center
+        float topY = 300f; // Positive since UI elements are at screen center
         float centerX = 0f;
         float elementSpacing = 80f;
-        float currentY = panelCenterY; // Start from top
+        float currentY = topY; // Start from top
         
         // Create title
         GameObject titleObj = new GameObject("SettingsTitle");

@@ -407,7 +407,7 @@ public class UpgradeDisplay : MonoBehaviour
     {
         // Each row's offset is this step times its index: with fontSize 12 and lineSpacing 18 the
         // step is -30, so the first upgrade sits at -30 and the third at -90.
-        float currentY = -(fontSize + lineSpacing); // Start below weapon text (weapon text takes first line)
+        float rowStep = -(fontSize + lineSpacing); // Start below weapon text (weapon text takes first line)
         
         // Weapon text is always at position 0 (top)
         if (weaponText != null)
@@ -424,7 +424,7 @@ public class UpgradeDisplay : MonoBehaviour
         {
             RectTransform textRect = kvp.Value.GetComponent<RectTransform>();
             // Use anchoredPosition instead of position for UI elements
-            textRect.anchoredPosition = new Vector2(0, currentY * index);
+            textRect.anchoredPosition = new Vector2(0, rowStep * index);
             index++;
         }
     }
