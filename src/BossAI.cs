@@ -460,7 +460,7 @@ public class BossAI : MonoBehaviour
         projScript.Initialize(enemy.damage, aimPosition); // Pass damage and aim position (where player was when attack started)
         
         // Set velocity towards aim position (where player was when attack started, not where they are now)
-        Vector2 direction = ((Vector3)aimPosition - transform.position).normalized;
+        Vector2 direction = (aimPosition - transform.position).normalized;
         float speed = 8f; // Projectile speed
         projRb.linearVelocity = direction * speed;
         

@@ -219,7 +219,7 @@ public class PlayerAttack : MonoBehaviour
         }
 
         // Calculate attack direction from visual center to mouse cursor
-        Vector2 attackDirection = (Vector2)(mouseWorldPos - attackOrigin).normalized;
+        Vector2 attackDirection = (mouseWorldPos - attackOrigin).normalized;
 
         // Play attack sound
         if (audioSource != null && attackSound != null)
@@ -497,7 +497,7 @@ public class PlayerAttack : MonoBehaviour
             if (distance <= attackRange)
             {
                 // Check if enemy is roughly in the attack direction
-                float dot = Vector2.Dot(attackDirection, (Vector2)toEnemy.normalized);
+                float dot = Vector2.Dot(attackDirection, toEnemy.normalized);
                 // A dot product above zero accepts a 180-degree half-plane in front of the player,
                 // not a narrow cone.
                 if (dot > 0f) // In front of player
@@ -666,7 +666,7 @@ public class PlayerAttack : MonoBehaviour
         {
             Vector3 mousePos = mainCamera.ScreenToWorldPoint(Input.mousePosition);
             mousePos.z = 0f;
-            Vector2 dir = (Vector2)(mousePos - attackOrigin).normalized;
+            Vector2 dir = (mousePos - attackOrigin).normalized;
             Gizmos.color = Color.yellow;
             Gizmos.DrawLine(attackOrigin, attackOrigin + (Vector3)(dir * attackRange));
         }

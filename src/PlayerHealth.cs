@@ -426,7 +426,7 @@ public class PlayerHealth : MonoBehaviour
     {
         if (maxHealth <= 0)
             return 0f;
-        return (float)currentHealth / (float)maxHealth;
+        return (float)currentHealth / maxHealth;
     }
     
     /// <summary>
