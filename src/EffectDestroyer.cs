@@ -27,13 +27,10 @@ public class EffectDestroyer : MonoBehaviour
             // read.
             yield return null;
             
-            float totalDuration = 0f;
             // Only the first state's length on layer 0 is used; chained states are not waited for.
             AnimatorStateInfo stateInfo = animator.GetCurrentAnimatorStateInfo(0);
-            float animationDuration = stateInfo.length;
-            totalDuration = animationDuration;
             
-            yield return new WaitForSeconds(totalDuration);
+            yield return new WaitForSeconds(stateInfo.length);
         }
         else
         {

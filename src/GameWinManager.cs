@@ -598,8 +598,7 @@ public class GameWinManager : MonoBehaviour
         {
             timer += Time.unscaledDeltaTime;
             // Fade from 30% to 100%
-            float alpha = Mathf.Lerp(0.3f, 1f, timer / fadeInDuration);
-            panelCanvasGroup.alpha = alpha;
+            panelCanvasGroup.alpha = Mathf.Lerp(0.3f, 1f, timer / fadeInDuration);
             yield return null;
         }
         

@@ -191,13 +191,11 @@ public class HealthBar : MonoBehaviour
     {
         if (healthBlocks == null || healthBlocks.Count == 0) return;
 
-        int maxBlocks = maxHealthBlocks;
-        
         // Calculate filled blocks based on health percentage
         float healthPercent = maxHealth > 0 ? (float)currentHealth / maxHealth : 0f;
         // Ceiling keeps one block while any health remains: 1/100 of health on 10 blocks gives
         // 0.1, rounded up to 1.
-        int filledBlocks = Mathf.CeilToInt(healthPercent * maxBlocks);
+        int filledBlocks = Mathf.CeilToInt(healthPercent * maxHealthBlocks);
 
         Color barColor;
         // Bands are inclusive upward: exactly 0.33 is low, exactly 0.66 is medium, anything above

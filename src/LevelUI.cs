@@ -261,7 +261,6 @@ public class LevelUI : MonoBehaviour
         {
             // Position text above the bar, centered horizontally
             Vector2 barPos = barRect.anchoredPosition;
-            float barWidth = barRect.rect.width;
             
             // Set text position above bar
             textRect.anchoredPosition = new Vector2(barPos.x, barPos.y + 25f); // 25 pixels above bar

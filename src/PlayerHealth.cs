@@ -437,9 +437,6 @@ public class PlayerHealth : MonoBehaviour
         if (godModeApplied)
             return;
             
-        // Store percentage of health before applying god mode
-        float savedHealthPercentage = GetHealthPercentage();
-        
         // Set max health to very high value (but don't exceed int max)
         maxHealth = 999999;
         currentHealth = maxHealth;

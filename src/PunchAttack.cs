@@ -177,7 +177,6 @@ public class PunchAttack : IAttackType
                     // Apply chain lightning
                     if (specialEffects.Contains(UpgradeSystem.UpgradeType.ChainLightning))
                     {
-                        Vector3 enemyPos = enemyCenter;
                         int chainDamage = damage / 2;
                         int maxChains = 4;
                         // A fresh set per struck enemy, so chains from different enemies can hit
@@ -186,7 +185,7 @@ public class PunchAttack : IAttackType
                         hitEnemies.Add(enemy);
                         
                         // Start chain lightning
-                        ChainLightning(enemyPos, chainDamage, maxChains, hitEnemies, attackComponent);
+                        ChainLightning(enemyCenter, chainDamage, maxChains, hitEnemies, attackComponent);
                     }
                 }
             }

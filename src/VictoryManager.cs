@@ -231,8 +231,7 @@ public class VictoryManager : MonoBehaviour
         {
             timer += Time.unscaledDeltaTime; // Use unscaled time since game is paused
             // Lerp clamps t at 1, so overshoot on the last frame cannot push alpha past 1.
-            float fadeProgress = Mathf.Lerp(0.3f, 1f, timer / fadeInDuration);
-            panelCanvasGroup.alpha = fadeProgress;
+            panelCanvasGroup.alpha = Mathf.Lerp(0.3f, 1f, timer / fadeInDuration);
             yield return null;
         }
         panelCanvasGroup.alpha = 1f;
